@@ -1,5 +1,4 @@
 using ValraTra.ViewModels;
-using Xamarin.CommunityToolkit.UI.Views;
 
 namespace ValraTra.Models
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -20,7 +19,12 @@ namespace ValraTra.ViewModels
         private readonly INavigation _navigation;
 
         public List<MClientes> listaclientes { get; set; }
-        public VMClientes()
+        public VMClientes() : this("SELECT facicli,fanombre,facorreo FROM faclientes ORDER BY facicli asc", null) { }
+
+        /// <summary>
+        /// Loads the customers that the query gives; @buscar takes the searched text.
+        /// </summary>
+        protected VMClientes(string consulta, string buscar)
         {
             // Any failure while loading leaves listaclientes null and only shows a toast, so
             // bindings must cope with a null list.
@@ -30,8 +34,9 @@ namespace ValraTra.ViewModels
                 MySqlConnection(Funciones.connectionString))
                 {
                     conexion.Open();
-                    query = "SELECT facicli,fanombre,facorreo FROM faclientes ORDER BY facicli asc";
+                    query = consulta;
                     MySqlCommand command = new MySqlCommand(query, conexion);
+                    command.Parameters.AddWithValue("@buscar", buscar);
                     using (MySqlDataReader mdr = command.ExecuteReader())
                     {
                         listaclientes = new List<MClientes>();

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -20,7 +19,13 @@ namespace ValraTra.ViewModels
         private readonly INavigation _navigation;
 
         public List<MInventario> listainventario { get; set; }
-        public VMInventario()
+        // Only articles whose inventario is '1' or '2' are listed, sorted by description.
+        public VMInventario() : this("SELECT codart,descripcion,precio,existencia,stock,unidad,codigounidad,descripcionunidad,pvpunidad,inventario FROM invarticulos WHERE inventario='2' or inventario='1' ORDER BY descripcion asc", null) { }
+
+        /// <summary>
+        /// Loads the articles that the query gives; @buscar takes the searched text.
+        /// </summary>
+        protected VMInventario(string consulta, string buscar)
         {
             try
             {
@@ -28,10 +33,9 @@ namespace ValraTra.ViewModels
                 MySqlConnection(Funciones.connectionString))
                 {
                     conexion.Open();
-                    // Only articles whose inventario is '1' or '2' are listed, sorted by
-                    // description.
-                    query = "SELECT codart,descripcion,precio,existencia,stock,unidad,codigounidad,descripcionunidad,pvpunidad,inventario FROM invarticulos WHERE inventario='2' or inventario='1' ORDER BY descripcion asc";
+                    query = consulta;
                     MySqlCommand command = new MySqlCommand(query, conexion);
+                    command.Parameters.AddWithValue("@buscar", buscar);
                     using (MySqlDataReader mdr = command.ExecuteReader())
                     {
                         listainventario = new List<MInventario>();                

@@ -1,5 +1,4 @@
 using Android.Widget;
-using Java.Math;
 using MySqlConnector;
 using ValraTra.Models;
 using ValraTra.Views;
@@ -20,15 +19,21 @@ namespace ValraTra.ViewModels
         /// <summary>
         /// On failure listaaclientes stays null and only a toast is shown.
         /// </summary>
-        public VMListadoAclientes()
+        public VMListadoAclientes() : this("SELECT id,nombre,detalle,fechacreacion,fechamodificacion FROM apuntesclientes ORDER BY nombre asc", null) { }
+
+        /// <summary>
+        /// Loads the notes that the query gives; @buscar takes the searched text.
+        /// </summary>
+        protected VMListadoAclientes(string consulta, string buscar)
         {
             try
             {
                 using (MySqlConnection conexion = new MySqlConnection(Funciones.connectionString))
                 {
                     conexion.Open();
-                    query = "SELECT id,nombre,detalle,fechacreacion,fechamodificacion FROM apuntesclientes ORDER BY nombre asc";
+                    query = consulta;
                     MySqlCommand command = new MySqlCommand(query, conexion);
+                    command.Parameters.AddWithValue("@buscar", buscar);
                     using (MySqlDataReader mdr = command.ExecuteReader())
                     {
                         listaaclientes = new List<MaClientes>();

@@ -1,10 +1,10 @@
 using Android.Widget;
-using Android.Graphics;
 using ZXing;
 using System;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using MySqlConnector;
 using Android.App;
 using Xamarin.Forms.Internals;

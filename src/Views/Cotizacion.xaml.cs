@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.OpenWhatsApp;
 using System.Data;
 using Android.OS;
@@ -407,7 +408,7 @@ namespace ValraTra.Views
                       "*TelefonoCliente: " + whatsapp.Text + "\n";
             // The text is escaped so that line breaks and accented characters survive in the chat
             // link.
-            OpenWhatsApp.Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
+            Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
         }
         /// <summary>
         /// Checks run in order and stop at the first missing field, showing one toast each time.

@@ -7,9 +7,6 @@ using Xamarin.Forms.Xaml;
 using MySqlConnector;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Location = Xamarin.Essentials.Location;
-using ValraTra.Services.Common;
-using ValraTra.Services.Poco;
 using Xamarin.Forms.OpenWhatsApp;
 
 
