@@ -47,8 +47,10 @@ namespace ValraTra
         {
             try
             {
-                ipPrincipal = "203.0.113.10";
-                ipSecundaria = "203.0.113.20";
+                // The settings VALRATRA_IP_PRINCIPAL and VALRATRA_IP_SECUNDARIA come first; the
+                // written addresses are the fallback.
+                ipPrincipal = Environment.GetEnvironmentVariable("VALRATRA_IP_PRINCIPAL") ?? "203.0.113.10";
+                ipSecundaria = Environment.GetEnvironmentVariable("VALRATRA_IP_SECUNDARIA") ?? "203.0.113.20";
                 // The primary is always tried first. The secondary is pinged only after the
                 // primary fails.
                 if (PingHost(ipPrincipal)) // verifica conexion
