@@ -126,7 +126,6 @@ namespace ValraTra.Views
 							{
 								string nombre = reader.GetString(1);
 								usuarios.Items.Add(nombre);
-								usuarios.SelectedItem = reader.GetString("nomcedula");
 							}
 						}
 					}
