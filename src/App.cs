@@ -1,3 +1,4 @@
+using ValraTra.Models;
 using ValraTra.Services;
 using ValraTra.Views;
 using Xamarin.Forms;
@@ -8,7 +9,7 @@ namespace ValraTra
     {
         public App()
         {
-            DependencyService.Register<MockDataStore>();
+            DependencyService.RegisterSingleton<IDataStore<Item>>(new MockDataStore());
             MainPage = new NavigationPage(new Login());
         }
     }
