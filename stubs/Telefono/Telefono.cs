@@ -176,7 +176,13 @@ namespace Telefono
                     break;
                 case "type":
                     if (elemento is InputView entrada && entrada.IsReadOnly) Imprimir("[solo lectura] " + nombre);
-                    else ((InputView)elemento).Text = resto.Replace("\\n", Environment.NewLine);
+                    else
+                    {
+                        // Like a keyboard: the field is cleared, then each character is typed.
+                        var campo = (InputView)elemento;
+                        campo.Text = "";
+                        foreach (char c in resto.Replace("\\n", Environment.NewLine)) campo.Text += c;
+                    }
                     break;
                 case "enter": ((IEntryController)elemento).SendCompleted(); break;
                 case "pick":
