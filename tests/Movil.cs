@@ -71,6 +71,8 @@ namespace ValraTra.Tests
             return comando.ExecuteScalar();
         }
 
+        public static long Numero(string sql, params (string, object)[] parametros) => Convert.ToInt64(Valor(sql, parametros));
+
         public static void Sql(string sql, params (string, object)[] parametros) => Valor(sql, parametros);
 
         /// <summary>A small image file to hand to the camera or the gallery.</summary>
