@@ -9,6 +9,7 @@ namespace ValraTra
     {
         public App()
         {
+            new Xamarin.CommunityToolkit.Initializer.XCTInitCaller().CallInit();
             DependencyService.RegisterSingleton<IDataStore<Item>>(new MockDataStore());
             MainPage = new NavigationPage(new Login());
         }

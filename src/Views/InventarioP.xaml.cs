@@ -151,6 +151,7 @@ public partial class InventarioP : TabbedPage
     {
         codigo.Text = "";
         codigo.IsReadOnly = false;
+        descripcion.Text = "";
 
         List<string> iva = new List<string> { "SI", "NO" };
         iva0.ItemsSource = iva;
