@@ -28,8 +28,12 @@ namespace ValraTra.Views
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(Android.App.Application.Context, ex.Message.ToString(), Android.Widget.ToastLength.Short).Show();
+                MostrarMensajeTemporal(ex.Message.ToString());
             }
+        }
+        private void MostrarMensajeTemporal(string mensaje)
+        {
+            Android.Widget.Toast.MakeText(Android.App.Application.Context, mensaje, Android.Widget.ToastLength.Short).Show();
         }
         private void mesa_Completed(object sender, EventArgs e)
         {

@@ -9,7 +9,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using SignaturePad.Forms;
@@ -272,9 +271,9 @@ namespace Telefono
                 case Page pg: texto = "pestaña " + Titulo(pg); break;
                 case ItemsView<Cell> _:
                 case ItemsView _:
-                    var filas = Filas(elemento).Select((f, n) => "\n    " + (n + 1) + ". " + string.Join(", ",
-                        f.GetType().GetProperties().Select(p => p.Name + "=" + Convert.ToString(p.GetValue(f), CultureInfo.InvariantCulture))));
-                    texto = "lista de " + Filas(elemento).Count() + string.Concat(filas);
+                    var filas = Filas(elemento).ToList();
+                    texto = "lista de " + filas.Count + string.Concat(filas.Select((f, n) => "\n    " + (n + 1) + ". " + string.Join(", ",
+                        f.GetType().GetProperties().Select(p => p.Name + "=" + Convert.ToString(p.GetValue(f), CultureInfo.InvariantCulture)))));
                     break;
                 default: texto = elemento?.GetType().Name; break;
             }
