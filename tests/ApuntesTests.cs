@@ -13,8 +13,8 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu(Apuntes);
             var salida = movil.Ejecutar("tap btapuntes");
-            Assert.Contains("1. idac=2, nombreac=ANA, fechacac=03-01-2026 08:00, fechamac=04-01-2026 09:00", salida);
-            Assert.Contains("2. idac=1, nombreac=LUIS, fechacac=01-01-2026 08:00, fechamac=01-02-2026 09:00, detalleac=\n", salida);
+            Assert.Contains("1. ANA | 03-01-2026 08:00 | 04-01-2026 09:00\n", salida);
+            Assert.Contains("2. LUIS | 01-01-2026 08:00 | 01-02-2026 09:00\n", salida);
             salida = movil.Ejecutar("select lista 2");
             Assert.IsType<MostraAcliente>(movil.Pagina);
             foreach (var campo in new[] { "id: 1", "nombre: LUIS", "fcreacion: 01-01-2026 08:00", "fmodificacione: 01-02-2026 09:00", "detalleac:  (solo lectura)" })
@@ -25,8 +25,7 @@ namespace ValraTra.Tests
         public void El_detalle_convierte_la_barra_n_en_saltos()
         {
             var movil = Movil.EnMenu(Apuntes);
-            Assert.Contains("detalleac=linea1\nlinea2", movil.Ejecutar("tap btapuntes"));
-            Assert.Contains("detalleac: linea1\nlinea2 (solo lectura)", movil.Ejecutar("select lista 1"));
+            Assert.Contains("detalleac: linea1\nlinea2 (solo lectura)", movil.Ejecutar("tap btapuntes", "select lista 1"));
         }
 
         [Fact]
@@ -37,7 +36,7 @@ namespace ValraTra.Tests
             Assert.Contains("btnbuscar: Uri: https://app.example/valratrai/buscar.png\n", movil.Ejecutar("show"));
             var salida = movil.Ejecutar("tap btnbuscar", "lu", "show");
             Assert.Contains("btnbuscar: Uri: https://app.example/valratrai/refrescar.png", salida);
-            Assert.Contains("lista: lista de 1\n    1. idac=1, nombreac=LUIS", salida);
+            Assert.Contains("lista: lista de 1\n    1. LUIS |", salida);
             Assert.Contains("lista: lista de 2", movil.Ejecutar("tap btnbuscar", "show"));
         }
 

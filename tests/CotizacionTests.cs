@@ -67,7 +67,7 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu("INSERT INTO cotizacion (nombre,fecha,ubicacion,detalle,whatsapp,ci) "
                 + "SELECT CONCAT('C',seq),NOW(),'U','D','0990000000','0102030405' FROM seq_1_to_20;" + Cotizacion);
-            Assert.Matches("lista: lista de 20\n    1. idc=\\d+, fechac=02-03-2026 11:05, nombrec=PEDRO", movil.Ejecutar("tap btlistadocotizacion"));
+            Assert.Matches("lista: lista de 20\n    1. \\d+ \\| 02-03-2026 11:05 \\| PEDRO", movil.Ejecutar("tap btlistadocotizacion"));
             var salida = movil.Ejecutar("select lista 1");
             Assert.IsType<MostrarCotizacion>(movil.Pagina);
             foreach (var campo in new[] { "lbfecha: 02-03-2026 11:05", "nombre: PEDRO", "ubica: Azogues", "fono: 0991234567", "detalle: Techo", "estado: Realizado", "numeroevidencia: 2" })

@@ -114,7 +114,7 @@ namespace ValraTra.Tests
             var movil = Movil.EnMenu("INSERT INTO trabajos (nombre,fecha,ubicacion,descripcion,materiales,observaciones,horae,horas,ci) "
                 + "SELECT CONCAT('C',seq),NOW(),'U','D','','O','08:00','09:00','0102030405' FROM seq_1_to_20;" + Hoja);
             var salida = movil.Ejecutar("tap btlistadohst");
-            Assert.Matches("lista: lista de 20\n    1. idh=\\d+, fechah=01-05-2026 09:30, nombreh=ANA", salida);
+            Assert.Matches("lista: lista de 20\n    1. \\d+ \\| 01-05-2026 09:30 \\| ANA", salida);
             salida = movil.Ejecutar("select lista 1");
             Assert.IsType<MostrarHST>(movil.Pagina);
             foreach (var campo in new[] { "nombre: ANA", "lbfecha: 01-05-2026 09:30", "ubica: Loja", "mate: Cable", "lbempresa: DALDAREN",

@@ -33,7 +33,7 @@ namespace ValraTra.Tests
         {
             var salida = EnItems().Ejecutar("show");
             Assert.Contains("lista: lista de 6", salida);
-            Assert.Contains("Text=Sixth item", salida);
+            Assert.Contains("6. Sixth item | This is an item description.", salida);
         }
 
         [Fact]
@@ -42,7 +42,7 @@ namespace ValraTra.Tests
             var movil = EnItems();
             movil.Ejecutar("tap agregar", "type texto Nuevo", "type descripcion Algo nuevo", "tap guardar");
             Assert.IsType<ItemsPage>(movil.Pagina);
-            Assert.Contains("7. Id=", movil.Ejecutar("show"));
+            Assert.Contains("7. Nuevo | Algo nuevo", movil.Ejecutar("show"));
             var items = DependencyService.Get<IDataStore<Item>>().GetItemsAsync().Result;
             Assert.Contains(items, i => i.Text == "Nuevo" && i.Description == "Algo nuevo");
         }

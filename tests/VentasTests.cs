@@ -18,7 +18,7 @@ namespace ValraTra.Tests
             var movil = Movil.EnMenu(Datos);
             var salida = movil.Ejecutar("tap btfactura");
             Assert.Contains("idcliente: \n", salida);
-            Assert.Contains("lineas: lista de 1\n    1. codigod=A1, descripciond=AGUA, cantidadd=2, valord=1, totald=2\n  total: Total: 2.00", salida);
+            Assert.Contains("lineas: lista de 1\n    1. A1 | AGUA | 2 | 1 | 2\n  total: Total: 2.00", salida);
             movil.Ejecutar("tap btnclientes");
             Assert.IsType<Clientes>(movil.Pagina);
             movil.Ejecutar("back", "tap btninventario");
@@ -31,7 +31,7 @@ namespace ValraTra.Tests
         public void Elegir_cliente_abre_la_factura_con_el_y_regresar_la_deja_igual()
         {
             var movil = Movil.EnMenu(Datos);
-            Assert.Contains("1. idc=0102030400, nombrec=JUAN, correoc=j@x.com\n    2. idc=0911111111", movil.Ejecutar("tap btfactura", "tap btnclientes"));
+            Assert.Contains("1. 0102030400 | JUAN | j@x.com\n    2. 0911111111", movil.Ejecutar("tap btfactura", "tap btnclientes"));
             var salida = movil.Ejecutar("select lista 2");
             Assert.IsType<FacturaVenta>(movil.Pagina);
             Assert.Contains("idcliente: 0911111111\n  nombrecliente: MARIA\n  correocliente: m@x.com", salida);
@@ -45,7 +45,7 @@ namespace ValraTra.Tests
             var movil = Movil.EnMenu(Datos);
             var salida = movil.Ejecutar("tap btfactura", "tap btnclientes", "tap btnbuscar", "mar", "show");
             Assert.Contains("btnbuscar: Uri: https://cdn.example/app/refrescar.png", salida);
-            Assert.Contains("lista: lista de 1\n    1. idc=0911111111", salida);
+            Assert.Contains("lista: lista de 1\n    1. 0911111111", salida);
             Assert.Contains("lista: lista de 2", movil.Ejecutar("tap btnbuscar", "show"));
         }
 
@@ -88,11 +88,10 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu(Datos);
             var salida = movil.Ejecutar("tap btfactura", "tap btninventario");
-            Assert.Contains("lista: lista de 3\n    1. codigoi=A1, descripcioni=AGUA, stocki=10, unidadi=unidad, pvpi=1.12\n"
-                + "    2. codigoi=G1, descripcioni=GALLETAS, stocki=5, unidadi=CAJA, pvpi=12\n"
-                + "    3. codigoi=G1U, descripcioni=GALLETA UNIDAD, stocki=60, unidadi=UNIDAD, pvpi=0.25\n", salida);
+            Assert.Contains("lista: lista de 3\n    1. A1 | AGUA | unidad | 10 | 1.12\n"
+                + "    2. G1 | GALLETAS | CAJA | 5 | 12\n    3. G1U | GALLETA UNIDAD | UNIDAD | 60 | 0.25\n", salida);
             salida = movil.Ejecutar("tap btnbuscar", "a1", "show");
-            Assert.Contains("lista: lista de 1\n    1. codigoi=A1", salida);
+            Assert.Contains("lista: lista de 1\n    1. A1 |", salida);
             Assert.Contains("btnbuscar: Uri: https://assets.example/icons/refrescar.png", salida);
             Assert.Contains("lista: lista de 3", movil.Ejecutar("tap btnbuscar", "show"));
         }
@@ -103,23 +102,23 @@ namespace ValraTra.Tests
             var movil = Movil.EnMenu(Datos + "DELETE FROM fadetalleapp;");
             movil.Ejecutar("tap btfactura", "tap btninventario");
             Assert.Contains("[toast] Item: AGUA Agreado", movil.Ejecutar("select lista 1"));
-            movil.Ejecutar("select lista 3", "select lista 2", "select lista 3");
+            movil.Ejecutar("select lista 3", "select lista 3", "select lista 2");
             var salida = movil.Ejecutar("back");
             Assert.IsType<FacturaVenta>(movil.Pagina);
-            Assert.Contains("1. codigod=A1, descripciond=AGUA, cantidadd=1, valord=1, totald=1\n", salida);
-            Assert.Contains("2. codigod=G1U, descripciond=GALLETA UNIDAD, cantidadd=2, valord=0.25, totald=0.5\n", salida);
-            Assert.Contains("3. codigod=G1, descripciond=GALLETAS, cantidadd=1, valord=12, totald=12\n  total: Total: 13.50", salida);
+            Assert.Contains("1. A1 | AGUA | 1 | 1 | 1\n", salida);
+            Assert.Contains("2. G1U | GALLETA UNIDAD | 2 | 0.25 | 0.5\n", salida);
+            Assert.Contains("3. G1 | GALLETAS | 1 | 12 | 12\n  total: Total: 13.50", salida);
         }
 
         [Fact]
         public void MenuVenta_agrega_a_la_mesa_y_al_salir_vuelve_a_la_factura()
         {
             var movil = Movil.EnMenu(Datos + "INSERT INTO medetalle (medid,medcodart,meddescripcion,medcantidad,medsubtotal,medvalor,medtipo) VALUES (3,'Z','SOPA',1,2.5,2.5,'SI');");
-            Assert.Contains("lineas: lista de 1\n    1. codigod=Z, descripciond=SOPA", movil.Ejecutar("tap btmenuventa", "type mesa 3", "enter mesa", "show"));
+            Assert.Contains("lineas: lista de 1\n    1. Z | SOPA | 1 | 2.5 | 2.5", movil.Ejecutar("tap btmenuventa", "type mesa 3", "enter mesa", "show"));
             movil.Ejecutar("tap btninventario", "select lista 1");
             var salida = movil.Ejecutar("back");
             Assert.IsType<MenuVenta>(movil.Pagina);
-            Assert.Contains("2. codigod=A1, descripciond=AGUA, cantidadd=1, valord=1, totald=1\n  total: Total: 3.50", salida);
+            Assert.Contains("2. A1 | AGUA | 1 | 1 | 1\n  total: Total: 3.50", salida);
             movil.Ejecutar("tap btnregresar", "tap btfactura", "tap btninventario", "select lista 1");
             Assert.Equal(2L, Movil.Numero("SELECT COUNT(*) FROM medetalle"));
             Assert.Equal(3L, Movil.Numero("SELECT cantidad FROM fadetalleapp WHERE ci='0102030405'"));
@@ -132,9 +131,9 @@ namespace ValraTra.Tests
                 + "INSERT INTO facabecera VALUES (30,'2026-01-02 10:00',3,'0911111111','CLAVE30');");
             var salida = movil.Ejecutar("tap btlistadode");
             Assert.Contains("fecha: " + DateTime.Today.ToString("yyyy-MM-dd"), salida);
-            Assert.Contains("lista: lista de 20\n    1. idde=21, fechade=" + DateTime.Now.ToString("dd-MM-yyyy"), salida);
-            Assert.Contains("lista: lista de 1\n    1. idde=30, fechade=02-01-2026 10:00, totalde=3, clientede=MARIA, correode=m@x.com, claveaccesode=CLAVE30", movil.Ejecutar("date fecha 2026-01-02", "show"));
-            Assert.Contains("lista: lista de 1\n    1. idde=7,", movil.Ejecutar("tap btnbuscar", "7", "show"));
+            Assert.Contains("lista: lista de 20\n    1. 21 | " + DateTime.Now.ToString("dd-MM-yyyy"), salida);
+            Assert.Contains("lista: lista de 1\n    1. 30 | 02-01-2026 10:00 | MARIA | m@x.com | 3 | CLAVE30", movil.Ejecutar("date fecha 2026-01-02", "show"));
+            Assert.Contains("lista: lista de 1\n    1. 7 |", movil.Ejecutar("tap btnbuscar", "7", "show"));
         }
     }
 }

@@ -192,9 +192,11 @@ namespace Telefono
                     else selector.SelectedIndex = indice;
                     break;
                 case "select":
-                    var filas = Filas(elemento).ToList();
-                    var fila = filas[int.Parse(resto) - 1];
-                    if (elemento is ListView lista) lista.SelectedItem = fila;
+                    // Like a tap on the row: its template's tap gesture if it has one, else the list's selection.
+                    var fila = Filas(elemento).ElementAt(int.Parse(resto) - 1);
+                    var tocable = Vistas(Plantilla(elemento, fila)).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+                    if (tocable != null) tocable.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(tocable);
+                    else if (elemento is ListView lista) lista.SelectedItem = fila;
                     else ((SelectableItemsView)elemento).SelectedItem = fila;
                     break;
                 case "time": ((TimePicker)elemento).Time = TimeSpan.Parse(resto, CultureInfo.InvariantCulture); break;
@@ -231,6 +233,30 @@ namespace Telefono
 
         static IEnumerable<object> Filas(object lista) =>
             ((lista as ItemsView<Cell>)?.ItemsSource ?? (lista as ItemsView)?.ItemsSource)?.Cast<object>() ?? Enumerable.Empty<object>();
+
+        /// <summary>The row as the list's template makes it on a device, bound to the row; null without a template.</summary>
+        static Element Plantilla(object lista, object fila)
+        {
+            var plantilla = (lista as ItemsView<Cell>)?.ItemTemplate ?? (lista as ItemsView)?.ItemTemplate;
+            if (plantilla is DataTemplateSelector selector) plantilla = selector.SelectTemplate(fila, (BindableObject)lista);
+            if (plantilla == null) return null;
+            var contenido = (Element)plantilla.CreateContent();
+            contenido.BindingContext = fila;
+            return contenido;
+        }
+
+        /// <summary>The element and all that it holds, in order.</summary>
+        static IEnumerable<Element> Vistas(Element elemento) => elemento == null ? Enumerable.Empty<Element>()
+            : new[] { elemento }.Concat(((IElementController)elemento).LogicalChildren.SelectMany(Vistas));
+
+        /// <summary>What a row shows: its template's texts, or every field of the row when the list has no template.</summary>
+        static string Fila(object lista, object fila)
+        {
+            var plantilla = Plantilla(lista, fila);
+            if (plantilla == null)
+                return string.Join(", ", fila.GetType().GetProperties().Select(p => p.Name + "=" + Convert.ToString(p.GetValue(fila), CultureInfo.InvariantCulture)));
+            return string.Join(" | ", Vistas(plantilla).SelectMany(v => v is Label l ? new[] { l.Text } : v is TextCell t ? new[] { t.Text, t.Detail } : new string[0]));
+        }
 
         // ---- printing ----
 
@@ -272,8 +298,7 @@ namespace Telefono
                 case ItemsView<Cell> _:
                 case ItemsView _:
                     var filas = Filas(elemento).ToList();
-                    texto = "lista de " + filas.Count + string.Concat(filas.Select((f, n) => "\n    " + (n + 1) + ". " + string.Join(", ",
-                        f.GetType().GetProperties().Select(p => p.Name + "=" + Convert.ToString(p.GetValue(f), CultureInfo.InvariantCulture)))));
+                    texto = "lista de " + filas.Count + string.Concat(filas.Select((f, n) => "\n    " + (n + 1) + ". " + Fila(elemento, f)));
                     break;
                 default: texto = elemento?.GetType().Name; break;
             }
