@@ -170,8 +170,7 @@ namespace Telefono
             {
                 case "tap":
                     if (elemento is Button boton) ((IButtonController)boton).SendClicked();
-                    else if (elemento is View vista && vista.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer toque) toque.SendTapped(vista);
-                    else Imprimir("[no se puede tocar] " + nombre);
+                    else if (!(elemento is View vista && Tocar(vista))) Imprimir("[no se puede tocar] " + nombre);
                     break;
                 case "type":
                     if (elemento is InputView entrada && entrada.IsReadOnly) Imprimir("[solo lectura] " + nombre);
@@ -194,9 +193,8 @@ namespace Telefono
                 case "select":
                     // Like a tap on the row: its template's tap gesture if it has one, else the list's selection.
                     var fila = Filas(elemento).ElementAt(int.Parse(resto) - 1);
-                    var tocable = Vistas(Plantilla(elemento, fila)).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
-                    if (tocable != null) tocable.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(tocable);
-                    else if (elemento is ListView lista) lista.SelectedItem = fila;
+                    if (Vistas(Plantilla(elemento, fila)).OfType<View>().Any(Tocar)) break;
+                    if (elemento is ListView lista) lista.SelectedItem = fila;
                     else ((SelectableItemsView)elemento).SelectedItem = fila;
                     break;
                 case "time": ((TimePicker)elemento).Time = TimeSpan.Parse(resto, CultureInfo.InvariantCulture); break;
@@ -207,6 +205,14 @@ namespace Telefono
                     break;
                 default: Imprimir("[orden desconocida] " + orden); break;
             }
+        }
+
+        /// <summary>Sends the view's tap gesture; false when it has none.</summary>
+        static bool Tocar(View vista)
+        {
+            var toque = vista.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+            toque?.SendTapped(vista);
+            return toque != null;
         }
 
         static bool Activo(VisualElement elemento)
