@@ -14,9 +14,9 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu(Datos);
             var salida = movil.Ejecutar("tap btinventario");
-            Assert.Contains("lvdetalle: lista de 3\n    1. Columna1=A1, Columna2=AGUA, Columna3=NO, Columna4=1.12, Columna5=10\n    2. Columna1=P1", salida);
+            Assert.Contains("lvdetalle: lista de 3\n    1. A1 | AGUA | NO | 1.12 | 10\n    2. P1 |", salida);
             salida = movil.Ejecutar("tap btnbuscar", "vie", "show");
-            Assert.Contains("lvdetalle: lista de 1\n    1. Columna1=X1", salida);
+            Assert.Contains("lvdetalle: lista de 1\n    1. X1 |", salida);
             Assert.Contains("lvdetalle: lista de 3", movil.Ejecutar("tap btnbuscar", "show"));
         }
 
@@ -47,8 +47,8 @@ namespace ValraTra.Tests
             Assert.Equal("0.6|4", Movil.Valor("SELECT CONCAT_WS('|',precio,inventario) FROM invarticulos WHERE codart='P1'"));
             movil.Ejecutar("select lvdetalle 1", "tap btninha", "Sí");
             Assert.Equal(4L, Movil.Numero("SELECT inventario FROM invarticulos WHERE codart='A1'"));
-            Assert.Contains("lvdetalle: lista de 1\n    1. Columna1=Q1", movil.Ejecutar("show"));
-            Assert.Contains("Columna1=A1", movil.Ejecutar("tap btnbuscar", "agua", "show"));
+            Assert.Contains("lvdetalle: lista de 1\n    1. Q1 |", movil.Ejecutar("show"));
+            Assert.Contains("1. A1 | AGUA", movil.Ejecutar("tap btnbuscar", "agua", "show"));
         }
 
         [Fact]
@@ -56,11 +56,11 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu(Datos);
             var salida = movil.Ejecutar("tap btconsolidacion");
-            Assert.Contains("lvdetalle: lista de 1\n    1. Columna1=M1, Columna2=COMBO, Columna3=5, Columna4=b2", salida);
-            Assert.Contains("lvdetalle: lista de 2\n    1. Columna1=M0", movil.Ejecutar("tap btnbuscar", "m", "show"));
+            Assert.Contains("lvdetalle: lista de 1\n    1. M1 | COMBO | 5 | b2 |", salida);
+            Assert.Contains("lvdetalle: lista de 2\n    1. M0 |", movil.Ejecutar("tap btnbuscar", "m", "show"));
             movil.Ejecutar("tap btnbuscar");
             salida = movil.Ejecutar("select lvdetalle 1", "show");
-            Assert.Contains("lvinv: lista de 2\n    1. ColumnaIcon1=COMBO, ColumnaIcon2=PAN, ColumnaIcon3=2\n    2. ColumnaIcon1=COMBO, ColumnaIcon2=QUESO TAJADA, ColumnaIcon3=3", salida);
+            Assert.Contains("lvinv: lista de 2\n    1. COMBO | PAN | 2\n    2. COMBO | QUESO TAJADA | 3", salida);
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace ValraTra.Tests
             var salida = movil.Ejecutar("tap btconsolidacion", "select lvdetalle 1", "tap btneditar", "show");
             Assert.Contains("pestaña 3: Detalle *", salida);
             Assert.Contains("codigo: M1 (solo lectura)", salida);
-            Assert.Contains("lvinvcon: lista de 2\n    1. ColumnaI1=COMBO, ColumnaI2=PAN, ColumnaI3=P1, ColumnaI4=2", salida);
+            Assert.Contains("lvinvcon: lista de 2\n    1. COMBO | PAN | P1 | 2", salida);
             Assert.Contains("[toast] Item Agregado", movil.Ejecutar("select lvdetalleinv 1", "tap btadicionari", "Sí"));
             Assert.Contains("[toast] Itema ya es parte de consolidacion", movil.Ejecutar("select lvdetalleinv 1", "tap btadicionari"));
             Assert.Equal(1L, Movil.Numero("SELECT cantidad FROM mcantidades WHERE codigoinv='A1' AND codigomenu='M1'"));
