@@ -240,29 +240,21 @@ namespace Telefono
         static IEnumerable<object> Filas(object lista) =>
             ((lista as ItemsView<Cell>)?.ItemsSource ?? (lista as ItemsView)?.ItemsSource)?.Cast<object>() ?? Enumerable.Empty<object>();
 
-        /// <summary>The row as the list's template makes it on a device, bound to the row; null without a template.</summary>
+        /// <summary>The row as the list's template makes it on a device, bound to the row.</summary>
         static Element Plantilla(object lista, object fila)
         {
-            var plantilla = (lista as ItemsView<Cell>)?.ItemTemplate ?? (lista as ItemsView)?.ItemTemplate;
-            if (plantilla is DataTemplateSelector selector) plantilla = selector.SelectTemplate(fila, (BindableObject)lista);
-            if (plantilla == null) return null;
-            var contenido = (Element)plantilla.CreateContent();
+            var contenido = (Element)((lista as ItemsView<Cell>)?.ItemTemplate ?? ((ItemsView)lista).ItemTemplate).CreateContent();
             contenido.BindingContext = fila;
             return contenido;
         }
 
         /// <summary>The element and all that it holds, in order.</summary>
-        static IEnumerable<Element> Vistas(Element elemento) => elemento == null ? Enumerable.Empty<Element>()
-            : new[] { elemento }.Concat(((IElementController)elemento).LogicalChildren.SelectMany(Vistas));
+        static IEnumerable<Element> Vistas(Element elemento) =>
+            new[] { elemento }.Concat(((IElementController)elemento).LogicalChildren.SelectMany(Vistas));
 
-        /// <summary>What a row shows: its template's texts, or every field of the row when the list has no template.</summary>
-        static string Fila(object lista, object fila)
-        {
-            var plantilla = Plantilla(lista, fila);
-            if (plantilla == null)
-                return string.Join(", ", fila.GetType().GetProperties().Select(p => p.Name + "=" + Convert.ToString(p.GetValue(fila), CultureInfo.InvariantCulture)));
-            return string.Join(" | ", Vistas(plantilla).SelectMany(v => v is Label l ? new[] { l.Text } : v is TextCell t ? new[] { t.Text, t.Detail } : new string[0]));
-        }
+        /// <summary>What a row shows: its template's texts.</summary>
+        static string Fila(object lista, object fila) =>
+            string.Join(" | ", Vistas(Plantilla(lista, fila)).OfType<Label>().Select(l => l.Text));
 
         // ---- printing ----
 
