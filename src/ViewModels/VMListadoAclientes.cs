@@ -44,7 +44,7 @@ namespace ValraTra.ViewModels
                                 idac = mdr.GetInt32(0).ToString(),
                                 nombreac = mdr.GetString(1).ToString(),                            
                                 fechacac = mdr.GetDateTime(3).ToString("dd-MM-yyyy HH:mm"),
-                                fechamac = mdr.GetDateTime(4).ToString("dd-MM-yyyy HH:mm")
+                                fechamac = mdr.IsDBNull(4) ? "" : mdr.GetDateTime(4).ToString("dd-MM-yyyy HH:mm")
                             };
                             // detalle may be NULL; it becomes an empty string instead of making
                             // GetString throw.

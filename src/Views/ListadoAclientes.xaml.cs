@@ -25,7 +25,7 @@ namespace ValraTra.Views
 			bool answer = await DisplayAlert("Confirmación", "¿Seguro desea salir?", "Sí", "No");
 			if (answer)
 			{
-				await Navigation.PushAsync(new Seleccionar());
+				await Navigation.PopAsync();
 			}
 		}
 		private async void btregresar(object sender, EventArgs e)
@@ -33,7 +33,7 @@ namespace ValraTra.Views
 			bool answer = await DisplayAlert("Confirmación", "¿Seguro desea salir?", "Sí", "No");
 			if (answer)
 			{
-				await Navigation.PushAsync(new Seleccionar());
+				await Navigation.PopAsync();
 			}
 		}
         string nuevonac = "";

@@ -258,9 +258,8 @@ namespace ValraTra.Views
 
                             }
                             fcreacion.Text = comand.GetDateTime(3).ToString("dd-MM-yyyy HH:mm");
-                            // GetDateTime throws on a NULL fechamodificacion, so a never-modified
-                            // record lands in the catch and the photo count is skipped.
-                            fmodificacione.Text = comand.GetDateTime(4).ToString("dd-MM-yyyy HH:mm");
+                            // A never-modified record may hold a NULL fechamodificacion, shown empty.
+                            fmodificacione.Text = comand.IsDBNull(4) ? "" : comand.GetDateTime(4).ToString("dd-MM-yyyy HH:mm");
                             contarfotosevidencia_bd();
                             return;
                         }
@@ -321,7 +320,7 @@ namespace ValraTra.Views
         }       
         private async void regresa(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new ListadoaClientes());
+            await Navigation.PopAsync();
         }
         #endregion
 
