@@ -15,6 +15,8 @@ namespace ValraTra.Tests
     public sealed class Movil
     {
         public const string Conexion = "Server=127.0.0.1;Database=daldaren;Uid=app;Pwd=<password>;port=3306";
+        /// <summary>A connection string whose server does not answer: the database is unreachable.</summary>
+        public const string SinServidor = "Server=127.0.0.1;Database=daldaren;Uid=app;Pwd=<password>;port=1";
         public const string Cedula = "0102030405";
         public const string Imagenes = "/storage/emulated/0/Android/data/com.companyname.valratra/files/Pictures";
         static readonly string Esquema = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../db/daldaren.sql"));

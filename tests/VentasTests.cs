@@ -81,13 +81,19 @@ namespace ValraTra.Tests
             var movil = Movil.EnMenu(Datos);
             movil.Ejecutar("tap btfactura", "tap btnclientes", "tap btnnuevo", "1790011674001", "Empresa", "Quito", "022", "ventas@empresa.com");
             Assert.Equal("04", Movil.Valor("SELECT fatipoid FROM faclientes WHERE facicli='1790011674001'"));
+            // A natural person's RUC is the cedula and 001; a public entity's check digit is the ninth.
+            movil.Ejecutar("tap btnclientes", "tap btnnuevo", "1710034065001", "Pablo", "Cuenca", "099", "p@x.com");
+            movil.Ejecutar("tap btnclientes", "tap btnnuevo", "1760013210001", "Servicio", "Quito", "02", "s@x.gob.ec");
+            Assert.Equal(2L, Movil.Numero("SELECT COUNT(*) FROM faclientes WHERE facicli IN ('1710034065001','1760013210001') AND fatipoid='04'"));
         }
 
         [Fact]
         public void Inventario_divide_por_unidad_y_busca()
         {
             var movil = Movil.EnMenu(Datos);
-            var salida = movil.Ejecutar("tap btfactura", "tap btninventario");
+            var salida = movil.Ejecutar("tap btfactura", "tap btninventario", "tap btnbuscar", "Cancelar", "show");
+            Assert.DoesNotContain("[toast]", salida);
+            Assert.Contains("btnbuscar: Uri: https://assets.example/icons/buscar.png", salida);
             Assert.Contains("lista: lista de 3\n    1. A1 | AGUA | unidad | 10 | 1.12\n"
                 + "    2. G1 | GALLETAS | CAJA | 5 | 12\n    3. G1U | GALLETA UNIDAD | UNIDAD | 60 | 0.25\n", salida);
             salida = movil.Ejecutar("tap btnbuscar", "a1", "show");
@@ -108,6 +114,9 @@ namespace ValraTra.Tests
             Assert.Contains("1. A1 | AGUA | 1 | 1 | 1\n", salida);
             Assert.Contains("2. G1U | GALLETA UNIDAD | 2 | 0.25 | 0.5\n", salida);
             Assert.Contains("3. G1 | GALLETAS | 1 | 12 | 12\n  total: Total: 13.50", salida);
+            movil.Ejecutar("tap btninventario");
+            Funciones.connectionString = Movil.SinServidor;
+            Assert.Contains("[toast] Unable to connect", movil.Ejecutar("select lista 1"));
         }
 
         [Fact]

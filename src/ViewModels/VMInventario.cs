@@ -66,10 +66,9 @@ namespace ValraTra.ViewModels
                                     command2.Parameters.AddWithValue("@nombre", mdr.GetString(5));
                                     using (MySqlDataReader mdr2 = command2.ExecuteReader())
                                     {
-                                        // Read's result is not checked, so a unit name missing
-                                        // from unidades makes GetString throw, and the catch ends
-                                        // loading for every remaining row.
-                                        mdr2.Read();
+                                        // An article whose unit name is missing from unidades is
+                                        // left out, and loading goes on with the next one.
+                                        if (!mdr2.Read()) continue;
                                         
                                         // First entry: the main code, description, stock and
                                         // price, labelled with unidad1.
@@ -156,71 +155,73 @@ namespace ValraTra.ViewModels
             }
             else
             {
-                // This branch has no try/catch, so a database error escapes into the command's
-                // async lambda.
                 using (MySqlConnection conexion = new
                         MySqlConnection(Funciones.connectionString))
                 {
-                    conexion.Open();
-                    query = "SELECT codigo from fadetalleapp where codigo=@codigo and ci=@ci";
-                    MySqlCommand command = new MySqlCommand(query, conexion);
-                    command.Parameters.AddWithValue("@codigo", parametros.codigoi);
-                    command.Parameters.AddWithValue("@ci", Funciones.ci);
-                    using (MySqlDataReader mdr = command.ExecuteReader())
+                    try
                     {
-                        // An existing line for this code and ci is incremented; otherwise new
-                        // lines are inserted.
-                        if (mdr.HasRows)
+                        conexion.Open();
+                        query = "SELECT codigo from fadetalleapp where codigo=@codigo and ci=@ci";
+                        MySqlCommand command = new MySqlCommand(query, conexion);
+                        command.Parameters.AddWithValue("@codigo", parametros.codigoi);
+                        command.Parameters.AddWithValue("@ci", Funciones.ci);
+                        using (MySqlDataReader mdr = command.ExecuteReader())
                         {
-                            // The reader is still open on this connection, so it is closed and
-                            // reopened before the next command runs.
-                            conexion.Close();
+                            // An existing line for this code and ci is incremented; otherwise new
+                            // lines are inserted.
+                            if (mdr.HasRows)
+                            {
+                                // The reader is still open on this connection, so it is closed and
+                                // reopened before the next command runs.
+                                conexion.Close();
 
 
-                            conexion.Open();
-                            // MySQL applies SET assignments left to right, so total uses the
-                            // already incremented cantidad: valor 10 and cantidad 2 give cantidad
-                            // 3, total 30.
-                            query = "UPDATE fadetalleapp SET cantidad=cantidad + 1,total = valor * (cantidad) " +
-                                "WHERE codigo = @codigo and ci= @ci";
-                            MySqlCommand comm2 = new MySqlCommand(query, conexion);
-                            comm2.Parameters.AddWithValue("@codigo", parametros.codigoi);
-                            comm2.Parameters.AddWithValue("@ci", Funciones.ci);
-                            comm2.ExecuteNonQuery();
+                                conexion.Open();
+                                // MySQL applies SET assignments left to right, so total uses the
+                                // already incremented cantidad: valor 10 and cantidad 2 give cantidad
+                                // 3, total 30.
+                                query = "UPDATE fadetalleapp SET cantidad=cantidad + 1,total = valor * (cantidad) " +
+                                    "WHERE codigo = @codigo and ci= @ci";
+                                MySqlCommand comm2 = new MySqlCommand(query, conexion);
+                                comm2.Parameters.AddWithValue("@codigo", parametros.codigoi);
+                                comm2.Parameters.AddWithValue("@ci", Funciones.ci);
+                                comm2.ExecuteNonQuery();
 
 
+                            }
+                            else
+                            {
+                                conexion.Close();
+
+                                conexion.Open();
+                                // Inserts the main article whose codart matches; if the code is a
+                                // per-unit code this inserts nothing.
+                                query = "INSERT INTO fadetalleapp (codigo, descripcion, cantidad, valor, total, descuento, ci, tipoinv, iva0) SELECT   " +
+                                "codart,descripcion,'1', CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END, CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END,descuento, " +
+                                "@ci, 'inventario', tipo FROM invarticulos WHERE codart = @codigo";
+                                MySqlCommand comm = new MySqlCommand(query, conexion);
+                                comm.Parameters.AddWithValue("@codigo", parametros.codigoi);
+                                comm.Parameters.AddWithValue("@ci", Funciones.ci);
+                                comm.ExecuteNonQuery();
+
+                                conexion.Close();
+
+                                conexion.Open();
+                                // Also inserts any article whose codigounidad matches, at its
+                                // pvpunidad, so one picked code adds a line whichever code column it
+                                // belongs to.
+                                query = "INSERT INTO fadetalleapp (codigo, descripcion, cantidad, valor, total, descuento, ci, tipoinv, iva0) SELECT   " +
+                                "codigounidad,descripcionunidad,'1', CASE WHEN tipo = 'NO' THEN pvpunidad/1.12 ELSE pvpunidad END, CASE WHEN tipo = 'NO' THEN pvpunidad/1.12 ELSE pvpunidad END,descuento, " +
+                                "@ci, 'inventario', tipo FROM invarticulos WHERE codigounidad = @codigo";
+                                MySqlCommand comm2 = new MySqlCommand(query, conexion);
+                                comm2.Parameters.AddWithValue("@codigo", parametros.codigoi);
+                                comm2.Parameters.AddWithValue("@ci", Funciones.ci);
+                                comm2.ExecuteNonQuery();
+                            }
                         }
-                        else
-                        {
-                            conexion.Close();
-
-                            conexion.Open();
-                            // Inserts the main article whose codart matches; if the code is a
-                            // per-unit code this inserts nothing.
-                            query = "INSERT INTO fadetalleapp (codigo, descripcion, cantidad, valor, total, descuento, ci, tipoinv, iva0) SELECT   " +
-                            "codart,descripcion,'1', CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END, CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END,descuento, " +
-                            "@ci, 'inventario', tipo FROM invarticulos WHERE codart = @codigo";
-                            MySqlCommand comm = new MySqlCommand(query, conexion);
-                            comm.Parameters.AddWithValue("@codigo", parametros.codigoi);
-                            comm.Parameters.AddWithValue("@ci", Funciones.ci);
-                            comm.ExecuteNonQuery();
-
-                            conexion.Close();
-
-                            conexion.Open();
-                            // Also inserts any article whose codigounidad matches, at its
-                            // pvpunidad, so one picked code adds a line whichever code column it
-                            // belongs to.
-                            query = "INSERT INTO fadetalleapp (codigo, descripcion, cantidad, valor, total, descuento, ci, tipoinv, iva0) SELECT   " +
-                            "codigounidad,descripcionunidad,'1', CASE WHEN tipo = 'NO' THEN pvpunidad/1.12 ELSE pvpunidad END, CASE WHEN tipo = 'NO' THEN pvpunidad/1.12 ELSE pvpunidad END,descuento, " +
-                            "@ci, 'inventario', tipo FROM invarticulos WHERE codigounidad = @codigo";
-                            MySqlCommand comm2 = new MySqlCommand(query, conexion);
-                            comm2.Parameters.AddWithValue("@codigo", parametros.codigoi);
-                            comm2.Parameters.AddWithValue("@ci", Funciones.ci);
-                            comm2.ExecuteNonQuery();
-                        }
+                        MostrarMensajeTemporal("Item: " + parametros.descripcioni + " Agreado");
                     }
-                    MostrarMensajeTemporal("Item: " + parametros.descripcioni + " Agreado");
+                    catch (Exception ex) { MostrarMensajeTemporal(ex.Message.ToString()); }
                 }
             }
         }

@@ -114,13 +114,20 @@ namespace ValraTra.Views
         // Función para realizar la validación de un RUC mediante algoritmo específico
         static bool ValidarRuc(string ruc)
         {
+            // A natural person's RUC (third digit below 6) is the cedula followed by 001, so the
+            // cedula rule checks its first ten digits.
+            if (ruc[2] < '6')
+            {
+                return ValidarCedula(ruc);
+            }
             int total = 0;
-            // As in the cedula, the check digit is at index 9, and only the first ten of the 13
-            // digits take part.
-            int digitoVerificador = int.Parse(ruc[9].ToString());
-            int[] coeficientes = { 4, 3, 2, 7, 6, 5, 4, 3, 2 };
+            // A company's check digit is at index 9 after nine weighted digits; a public entity's
+            // (third digit 6) is at index 8 after eight.
+            bool publica = ruc[2] == '6';
+            int digitoVerificador = int.Parse(ruc[publica ? 8 : 9].ToString());
+            int[] coeficientes = publica ? new[] { 3, 2, 7, 6, 5, 4, 3, 2 } : new[] { 4, 3, 2, 7, 6, 5, 4, 3, 2 };
 
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < coeficientes.Length; i++)
             {
                 int digito = int.Parse(ruc[i].ToString());
 
@@ -312,9 +319,9 @@ namespace ValraTra.Views
                 {
                     Funciones.nombrebuscarc = await DisplayPromptAsync("Ingrese Nombre a Buscar", "", "Aceptar", "Cancelar");
 
-                    // An empty entry keeps the current list and icon. The name is shared through
-                    // Funciones for VMBusquedaCliente to read.
-                    if (Funciones.nombrebuscarc == "")
+                    // A cancelled or empty entry keeps the current list and icon. The name is shared
+                    // through Funciones for VMBusquedaCliente to read.
+                    if (string.IsNullOrEmpty(Funciones.nombrebuscarc))
                     {
                         return;
                     }

@@ -69,8 +69,8 @@ namespace ValraTra.Views
                 else
                 {
                     Funciones.nombrecodbuscar = await DisplayPromptAsync("Ingrese Nombre/Codigo a Buscar", "", "Aceptar", "Cancelar");
-                    // An empty entry leaves the list and icon unchanged.
-                    if (Funciones.nombrecodbuscar == "")
+                    // A cancelled or empty entry leaves the list and icon unchanged.
+                    if (string.IsNullOrEmpty(Funciones.nombrecodbuscar))
                         return;
                     
                     BindingContext = new VMBusquedaInventario();
