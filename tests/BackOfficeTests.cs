@@ -29,6 +29,8 @@ namespace ValraTra.Tests
             Assert.Contains("iva0: NO de [SI, NO]\n  pvp: 1.25\n  stock: 35\n  estado: Habilitado de [Habilitado]", salida);
             Assert.Contains("[toast] Ingrese Todos los Campos", movil.Ejecutar("type codigo l1", "tap btguardar"));
             Assert.Contains("[toast] Codigo YA Existe en Consolidacion", movil.Ejecutar("type descripcion Leche", "type codigo M1", "tap btguardar"));
+            Assert.Contains("[toast] Incorrect double value: '.'", movil.Ejecutar("type pvp .", "type codigo l1", "tap btguardar", "Sí"));
+            movil.Ejecutar("type pvp 1.25");
             salida = movil.Ejecutar("type codigo l1", "tap btguardar", "Sí");
             Assert.Contains("[toast] Creacion OK", salida);
             Assert.Equal("LECHE|1.25|NO|35|35|2|unidad|app", Movil.Valor("SELECT CONCAT_WS('|',descripcion,precio,tipo,existencia,stock,inventario,unidad,categoria) FROM invarticulos WHERE codart='L1'"));
@@ -94,6 +96,9 @@ namespace ValraTra.Tests
             Assert.Equal(4L, Movil.Numero("SELECT cantidad FROM mcantidades WHERE codigoinv='A1'"));
             Assert.Contains("[toast] Item Eliminado", movil.Ejecutar("Aceptar", "select lvinvcon 2", "select lvinvcon 1", "tap bteliminari", "Sí"));
             Assert.Equal(0L, Movil.Numero("SELECT COUNT(*) FROM mcantidades WHERE codigoinv='A1'"));
+            Funciones.connectionString = Movil.SinServidor;
+            Assert.Contains("[toast] Unable to connect", movil.Ejecutar("select lvinvcon 1", "tap bteditarc", "5", "Sí"));
+            Assert.Contains("[toast] Unable to connect", movil.Ejecutar("select lvdetalleinv 2", "tap btadicionari"));
         }
 
         [Fact]

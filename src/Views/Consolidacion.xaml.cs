@@ -370,28 +370,28 @@ namespace ValraTra.Views
         {
             // An article must be selected in the stock list before it can be added.
             if (codigoGestionInv == "") { return; };
-            using (MySqlConnection connection1 = new MySqlConnection(Funciones.connectionString))
+            try
             {
-                connection1.Open();
-                // Each article appears at most once per product. A repeat is reported instead of
-                // inserted.
-                query = "SELECT id FROM mcantidades WHERE codigoinv=@codigoinv and codigomenu=@codigomenu";
-                using (MySqlCommand cmd1 = new MySqlCommand(query, connection1))
+                using (MySqlConnection connection1 = new MySqlConnection(Funciones.connectionString))
                 {
-                    cmd1.Parameters.AddWithValue("@codigoinv", codigoGestionInv);
-                    cmd1.Parameters.AddWithValue("@codigomenu", codigo.Text);
-                    using (MySqlDataReader result = cmd1.ExecuteReader())
+                    connection1.Open();
+                    // Each article appears at most once per product. A repeat is reported instead of
+                    // inserted.
+                    query = "SELECT id FROM mcantidades WHERE codigoinv=@codigoinv and codigomenu=@codigomenu";
+                    using (MySqlCommand cmd1 = new MySqlCommand(query, connection1))
                     {
-                        if (result.HasRows)
+                        cmd1.Parameters.AddWithValue("@codigoinv", codigoGestionInv);
+                        cmd1.Parameters.AddWithValue("@codigomenu", codigo.Text);
+                        using (MySqlDataReader result = cmd1.ExecuteReader())
                         {
-                            MostrarMensajeTemporal("Itema ya es parte de consolidacion");
-                            return;
+                            if (result.HasRows)
+                            {
+                                MostrarMensajeTemporal("Itema ya es parte de consolidacion");
+                                return;
+                            }
                         }
                     }
                 }
-            }
-            try
-            {
                 if (codigoGestionInv == "")
                 {
                     return;
@@ -608,27 +608,35 @@ namespace ValraTra.Views
                     bool respuesta = await DisplayAlert("Confirmación", "¿Seguro desea EDITAR Cantidad? de: -" + descripcionGestionInvCon + "- a: " + cantidad.ToString() + " para: -" + descripcionGestion+"-", "Sí", "No");
                     if (respuesta)
                     {
-                        using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
+                        try
                         {
-                            connection.Open();
-                            query = "UPDATE mcantidades SET cantidad=@cantidad where codigoinv=@codigoinv and codigomenu=@codigomenu";
-                            using (MySqlCommand updateCmd = new MySqlCommand(query, connection))
+                            using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
                             {
-                                updateCmd.Parameters.AddWithValue("@codigoinv", codigoGestionInvCon);
-                                updateCmd.Parameters.AddWithValue("@codigomenu", codigo.Text);
-                                updateCmd.Parameters.AddWithValue("@cantidad", cantidad);
-                                updateCmd.ExecuteNonQuery();
-                                editarcon(sender, e);
-                                MostrarMensajeTemporal("Cantidad Actualizada");
+                                connection.Open();
+                                query = "UPDATE mcantidades SET cantidad=@cantidad where codigoinv=@codigoinv and codigomenu=@codigomenu";
+                                using (MySqlCommand updateCmd = new MySqlCommand(query, connection))
+                                {
+                                    updateCmd.Parameters.AddWithValue("@codigoinv", codigoGestionInvCon);
+                                    updateCmd.Parameters.AddWithValue("@codigomenu", codigo.Text);
+                                    updateCmd.Parameters.AddWithValue("@cantidad", cantidad);
+                                    updateCmd.ExecuteNonQuery();
+                                    editarcon(sender, e);
+                                    MostrarMensajeTemporal("Cantidad Actualizada");
+                                }
                             }
+                        }
+                        catch (Exception ex)
+                        {
+                            MostrarMensajeTemporal(ex.Message.ToString());
                         }
                     }
                 }
                 else
                 {
-                    // After invalid input, the selection is dropped, so the user must pick the
-                    // component again.
+                    // After invalid input, the selection and its highlight are dropped, so the user
+                    // must pick the component again.
                     codigoGestionInvCon = "";
+                    lvinvcon.SelectedItem = null;
                     await DisplayAlert("Error", "Ingrese una cantidad numérica válida.", "Aceptar");
                 }
             }

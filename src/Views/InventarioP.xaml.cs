@@ -218,96 +218,103 @@ public partial class InventarioP : TabbedPage
             MostrarMensajeTemporal("Ingrese Todos los Campos");
             return;
         }
-        using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
+        try
         {
-            connection.Open();
-            // A code that is enabled in the menu table is rejected before the inventory table is
-            // consulted, for both create and modify.
-            query = "SELECT codigo FROM menu WHERE codigo=@codigo and habilitado='SI'";
-            MySqlCommand da = new MySqlCommand(query, connection);
-            da.Parameters.AddWithValue("@codigo", codigo.Text);
-            using (MySqlDataReader reader = da.ExecuteReader())
+            using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
             {
-                if (reader.HasRows)
+                connection.Open();
+                // A code that is enabled in the menu table is rejected before the inventory table is
+                // consulted, for both create and modify.
+                query = "SELECT codigo FROM menu WHERE codigo=@codigo and habilitado='SI'";
+                MySqlCommand da = new MySqlCommand(query, connection);
+                da.Parameters.AddWithValue("@codigo", codigo.Text);
+                using (MySqlDataReader reader = da.ExecuteReader())
                 {
-                    MostrarMensajeTemporal("Codigo YA Existe en Consolidacion");
-                    return;
+                    if (reader.HasRows)
+                    {
+                        MostrarMensajeTemporal("Codigo YA Existe en Consolidacion");
+                        return;
+                    }
+                }
+            }
+            using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
+            {
+                connection.Open();
+                query = "SELECT codart FROM invarticulos WHERE codart=@codigo";
+                MySqlCommand comm = new MySqlCommand(query, connection);
+                comm.Parameters.AddWithValue("@codigo", codigo.Text);
+                using (MySqlDataReader reader = comm.ExecuteReader())
+                {
+                    // If a row with this code exists the save becomes a modify; otherwise it becomes a
+                    // create. The choice and the write run on separate connections with no
+                    // transaction, so a row inserted between them is not seen.
+                    if (reader.HasRows && reader.Read())
+                    {
+                        bool answer = await DisplayAlert("Confirmación", "¿Seguro desea MODIFICAR? Codigo: " + codigo.Text + " Descripcion: " + descripcion.Text, "Sí", "No");
+                        if (answer)
+                        {
+                            using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
+                            {
+                                conn.Open();
+                                // The stock text is bound to both existencia and stock, keeping the
+                                // two columns equal on every save.
+                                query = "UPDATE invarticulos SET descripcion = @descripcion, tipo=@tipo, precio=@pvp, existencia=@stock, inventario=@inventario, stock=@stock WHERE codart = @codigo";
+                                MySqlCommand comando1 = new MySqlCommand(query, conn);
+                                comando1.Parameters.AddWithValue("@descripcion", descripcion.Text.ToUpper());
+                                comando1.Parameters.AddWithValue("@tipo", iva0.SelectedItem.ToString());
+                                comando1.Parameters.AddWithValue("@pvp", pvp.Text);
+                                comando1.Parameters.AddWithValue("@stock", stock.Text);
+
+                                // The edit path writes '2' for enabled, so an item stored as '1'
+                                // becomes '2' after any save.
+                                if (estado.SelectedItem.ToString() == "Habilitado")
+                                {
+                                    comando1.Parameters.AddWithValue("@inventario", "2");
+                                }else
+                                {
+                                    comando1.Parameters.AddWithValue("@inventario", "4");
+                                }
+                                comando1.Parameters.AddWithValue("@codigo", codigo.Text);
+
+                                comando1.ExecuteNonQuery();
+                                cargarTodo();
+                                MostrarMensajeTemporal("Modificacion OK");
+                                return;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        bool answer = await DisplayAlert("Confirmación", "¿Seguro desea CREAR? Codigo: " + codigo.Text + " Descripcion: " + descripcion.Text, "Sí", "No");
+                        if (answer)
+                        {
+                            using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
+                            {
+                                conn.Open();
+                                // New items always start with inventario '2'. The code is upper-cased
+                                // here, while the existence check above uses the text as typed.
+                                query = "INSERT INTO invarticulos(codart,descripcion,precio,tipo,existencia,inventario,stock,unidad,categoria) VALUES(@codart,@descripcion,@precio,@tipo,@existencia,'2',@stock,'unidad','app')";
+                                MySqlCommand comando1 = new MySqlCommand(query, conn);
+                                comando1.Parameters.AddWithValue("@codart", codigo.Text.ToUpper());
+                                comando1.Parameters.AddWithValue("@descripcion", descripcion.Text.ToUpper());
+                                comando1.Parameters.AddWithValue("@precio", pvp.Text);
+                                comando1.Parameters.AddWithValue("@tipo", iva0.SelectedItem.ToString());
+                                comando1.Parameters.AddWithValue("@existencia", stock.Text);
+                                comando1.Parameters.AddWithValue("@stock", stock.Text);
+
+                                comando1.ExecuteNonQuery();
+                                cargarTodo();
+                                MostrarMensajeTemporal("Creacion OK");
+                                return;
+                            }
+                        }
+                    }
                 }
             }
         }
-        using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
+        catch (System.Exception exs)
         {
-            connection.Open();
-            query = "SELECT codart FROM invarticulos WHERE codart=@codigo";
-            MySqlCommand comm = new MySqlCommand(query, connection);
-            comm.Parameters.AddWithValue("@codigo", codigo.Text);
-            using (MySqlDataReader reader = comm.ExecuteReader())
-            {
-                // If a row with this code exists the save becomes a modify; otherwise it becomes a
-                // create. The choice and the write run on separate connections with no
-                // transaction, so a row inserted between them is not seen.
-                if (reader.HasRows && reader.Read())
-                {
-                    bool answer = await DisplayAlert("Confirmación", "¿Seguro desea MODIFICAR? Codigo: " + codigo.Text + " Descripcion: " + descripcion.Text, "Sí", "No");
-                    if (answer)
-                    {
-                        using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
-                        {
-                            conn.Open();
-                            // The stock text is bound to both existencia and stock, keeping the
-                            // two columns equal on every save.
-                            query = "UPDATE invarticulos SET descripcion = @descripcion, tipo=@tipo, precio=@pvp, existencia=@stock, inventario=@inventario, stock=@stock WHERE codart = @codigo";
-                            MySqlCommand comando1 = new MySqlCommand(query, conn);
-                            comando1.Parameters.AddWithValue("@descripcion", descripcion.Text.ToUpper());
-                            comando1.Parameters.AddWithValue("@tipo", iva0.SelectedItem.ToString());
-                            comando1.Parameters.AddWithValue("@pvp", pvp.Text);
-                            comando1.Parameters.AddWithValue("@stock", stock.Text);
-
-                            // The edit path writes '2' for enabled, so an item stored as '1'
-                            // becomes '2' after any save.
-                            if (estado.SelectedItem.ToString() == "Habilitado")
-                            {
-                                comando1.Parameters.AddWithValue("@inventario", "2");
-                            }else
-                            {
-                                comando1.Parameters.AddWithValue("@inventario", "4");
-                            }
-                            comando1.Parameters.AddWithValue("@codigo", codigo.Text);
-
-                            comando1.ExecuteNonQuery();
-                            cargarTodo();
-                            MostrarMensajeTemporal("Modificacion OK");
-                            return;
-                        }
-                    }
-                }
-                else
-                {
-                    bool answer = await DisplayAlert("Confirmación", "¿Seguro desea CREAR? Codigo: " + codigo.Text + " Descripcion: " + descripcion.Text, "Sí", "No");
-                    if (answer)
-                    {
-                        using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
-                        {
-                            conn.Open();
-                            // New items always start with inventario '2'. The code is upper-cased
-                            // here, while the existence check above uses the text as typed.
-                            query = "INSERT INTO invarticulos(codart,descripcion,precio,tipo,existencia,inventario,stock,unidad,categoria) VALUES(@codart,@descripcion,@precio,@tipo,@existencia,'2',@stock,'unidad','app')";
-                            MySqlCommand comando1 = new MySqlCommand(query, conn);
-                            comando1.Parameters.AddWithValue("@codart", codigo.Text.ToUpper());
-                            comando1.Parameters.AddWithValue("@descripcion", descripcion.Text.ToUpper());
-                            comando1.Parameters.AddWithValue("@precio", pvp.Text);
-                            comando1.Parameters.AddWithValue("@tipo", iva0.SelectedItem.ToString());
-                            comando1.Parameters.AddWithValue("@existencia", stock.Text);
-                            comando1.Parameters.AddWithValue("@stock", stock.Text);
-
-                            comando1.ExecuteNonQuery();
-                            cargarTodo();
-                            MostrarMensajeTemporal("Creacion OK");
-                            return;
-                        }
-                    }
-                }
-            }
+            MostrarMensajeTemporal(exs.Message.ToString());
         }
     }
     void bteditainv(object sender, EventArgs e)
