@@ -78,14 +78,15 @@ namespace ValraTra.Tests
         }
 
         [Fact]
-        public void Guardar_lleva_a_lo_sumo_cinco_fotos()
+        public void Guardar_lleva_a_lo_sumo_cinco_fotos_a_la_fila_guardada()
         {
-            var movil = Movil.EnMenu();
+            var movil = Movil.EnMenu("INSERT INTO trabajos (id,nombre,fecha,ubicacion,descripcion,materiales,observaciones,horae,horas,ci) VALUES (1,'A',NOW(),'U','D','','O','08:00','09:00','x');DELETE FROM trabajos;");
             movil.Ejecutar("tap bthoja");
             for (int i = 0; i < 6; i++) movil.Ejecutar("tap btnevidencia", "1", Movil.Foto());
             movil.Ejecutar(Formulario[1..]);
             movil.Ejecutar("tap btnfirma", "jose", "sign firma 1,1 5,5", "tap btnguardar", "Cerrar", "Cerrar");
-            Assert.Equal(5L, Movil.Numero("SELECT (foto1 IS NOT NULL)+(foto2 IS NOT NULL)+(foto3 IS NOT NULL)+(foto4 IS NOT NULL)+(foto5 IS NOT NULL) FROM trabajos"));
+            Assert.Equal(5L, Movil.Numero("SELECT (foto1 IS NOT NULL)+(foto2 IS NOT NULL)+(foto3 IS NOT NULL)+(foto4 IS NOT NULL)+(foto5 IS NOT NULL) FROM trabajos WHERE id=2"));
+            Assert.Contains("  id: 2\n", movil.Ejecutar("show"));
         }
 
         [Fact]
@@ -130,11 +131,14 @@ namespace ValraTra.Tests
             movil.Ejecutar("tap btlistadohst", "select lista 1");
             Assert.Contains("[pregunta] Ingrese Observaciones Internas:  [", movil.Ejecutar("tap btnobservaciones2", "Revisar cable"));
             Assert.Equal("Revisar cable", Movil.Valor("SELECT observaciones2 FROM trabajos"));
-            Assert.Contains("(Revisar cable )", movil.Ejecutar("tap btnobservaciones2", "Cancelar"));
+            Assert.Contains("(Revisar cable) [", movil.Ejecutar("tap btnobservaciones2", "Cancelar"));
             Assert.Contains("[abre] https://wa.me/593991234567?text=", movil.Ejecutar("tap btnwhatsapp", "0991234567"));
             var salida = movil.Ejecutar("tap btnevidencia");
             Assert.Contains("pestaña 1: Foto 1 * imagen\n  pestaña 2: Foto 3 imagen\n", salida);
-            movil.Ejecutar("back", "tap btnregresar");
+            movil.Ejecutar("back");
+            Funciones.connectionString = Movil.SinServidor;
+            Assert.Contains("[alerta] HojaServicioTecnico: Unable to connect", movil.Ejecutar("tap btnobservaciones2"));
+            movil.Ejecutar("Cerrar", "tap btnregresar");
             Assert.IsType<ListadoHST>(movil.Pagina);
         }
     }

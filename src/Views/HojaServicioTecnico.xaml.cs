@@ -191,9 +191,8 @@ namespace ValraTra.Views
                 numeroevidencia.Text = "0";
 
                 // The next id is predicted as max(id)+1 and is used as the evidence folder suffix
-                // (E + id) and the key for later UPDATEs; it only matches the inserted row if no
-                // other device inserts first and ids are assigned sequentially from the current
-                // maximum.
+                // (E + id) until the sheet is saved; the insert then gives the real id, which
+                // tomarid puts in its place for the later UPDATEs.
                 using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
                 {
                     conn.Open();
@@ -391,18 +390,22 @@ namespace ValraTra.Views
                 }
                 string folderPath = mediaFile.Path;
                 // The row is inserted before the photo UPDATE, because the UPDATE targets the
-                // predicted id and affects nothing if that row does not exist yet.
-                // guardarsinfirmanifoto validates again and returns without inserting if
-                // validation fails.
+                // saved id and affects nothing if that row does not exist yet.
+                // guardarsinfirmanifoto validates again; when validation or the insert fails it
+                // leaves estado false and nothing more is written.
                 guardarsinfirmanifoto();
+                if (estado == false)
+                {
+                    mediaFile.Dispose();
+                    return;
+                }
                 // Leer la imagen como un arreglo de bytes
                 byte[] foto = File.ReadAllBytes(folderPath);
                 using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
                 {
                     conn.Open();
                     query = "UPDATE trabajos set fotoresponsabilidad=@imagen where id=@id";
-                    MySqlCommand command2 = new MySqlCommand(query, conn);
-                    using (MySqlCommand command = new MySqlCommand(query, conn))
+                    using (MySqlCommand command2 = new MySqlCommand(query, conn))
                     {
                         command2.Parameters.AddWithValue("@imagen", foto);
                         command2.Parameters.AddWithValue("@id", id.Text);
@@ -433,7 +436,7 @@ namespace ValraTra.Views
                 {
                     conn.Open();
                     query = "INSERT INTO trabajos(nombre,fecha,ubicacion,descripcion,materiales,observaciones,horae,horas,ci)" +
-                        "values(@nombre,@fecha,@ubicacion,@descripcion,@materiales,@observaciones,@horae,@horas,@ci)";
+                        "values(@nombre,@fecha,@ubicacion,@descripcion,@materiales,@observaciones,@horae,@horas,@ci); SELECT LAST_INSERT_ID();";
                     using (MySqlCommand command = new MySqlCommand(query, conn))
                     {
                         command.Parameters.AddWithValue("@nombre", nombre.Text.ToUpper());
@@ -445,7 +448,7 @@ namespace ValraTra.Views
                         command.Parameters.AddWithValue("@horae", horaEntradaPicker.Time.ToString());
                         command.Parameters.AddWithValue("@horas", horaSalidaPicker.Time.ToString());
                         command.Parameters.AddWithValue("@ci", Funciones.ci);
-                        command.ExecuteNonQuery();
+                        tomarid(command.ExecuteScalar());
                     }
                 }
                 btnguardar.IsEnabled = false;
@@ -455,6 +458,7 @@ namespace ValraTra.Views
             }
             catch (Exception ex)
             {
+                estado = false;
                 MostrarMensaje(ex.Message.ToString());
             }
         }
@@ -476,7 +480,7 @@ namespace ValraTra.Views
         {
             if (await DisplayAlert("Confirmación", "¿Seguro desea regresar?", "Sí", "No"))
             {
-                await Navigation.PushAsync(new Seleccionar());
+                await Navigation.PopAsync();
             }
         }
         private async void btguardar(object sender, EventArgs e)
@@ -510,7 +514,7 @@ namespace ValraTra.Views
                 {
                     conn.Open();
                     query = "INSERT INTO trabajos(nombre,fecha,ubicacion,descripcion,materiales,observaciones,horae,horas,firma,ci,nombrefirma)" +
-                        "values(@nombre,@fecha,@ubicacion,@descripcion,@materiales,@observaciones,@horae,@horas,@firma,@ci,@nombrefirma)";
+                        "values(@nombre,@fecha,@ubicacion,@descripcion,@materiales,@observaciones,@horae,@horas,@firma,@ci,@nombrefirma); SELECT LAST_INSERT_ID();";
                     using (MySqlCommand command = new MySqlCommand(query, conn))
                     {
                         command.Parameters.AddWithValue("@nombre", nombre.Text.ToUpper());
@@ -526,7 +530,7 @@ namespace ValraTra.Views
                         // nombreresponsabilidad is still empty if no name was entered through
                         // btfirma, so the name column gets an empty string instead of NULL.
                         command.Parameters.AddWithValue("@nombrefirma", nombreresponsabilidad ?? "");
-                        command.ExecuteNonQuery();
+                        tomarid(command.ExecuteScalar());
                     }
                 }
                 guardarevidencia();
@@ -595,6 +599,19 @@ namespace ValraTra.Views
                 MostrarMensaje(ex.Message);
             }
         }
+        /// <summary>
+        /// The inserted row's id replaces the predicted one and the evidence folder follows it, so
+        /// the photo UPDATEs and the shown id match the saved sheet.
+        /// </summary>
+        private void tomarid(object idguardado)
+        {
+            string carpeta = "/storage/emulated/0/Android/data/com.companyname.valratra/files/Pictures/E";
+            if (Convert.ToString(idguardado) != id.Text && Directory.Exists(carpeta + id.Text))
+            {
+                Directory.Move(carpeta + id.Text, carpeta + idguardado);
+            }
+            id.Text = Convert.ToString(idguardado);
+        }
         #region Validaciones
         bool Validaciones()
         {
@@ -648,9 +665,8 @@ namespace ValraTra.Views
         {
             if (await DisplayAlert("Confirmación", "¿Seguro desea regresar?", "Sí", "No"))
             {
-                // Going back pushes a new Seleccionar page instead of popping, so the navigation
-                // stack grows with each return.
-                await Navigation.PushAsync(new Seleccionar());
+                // Going back pops this page, which Seleccionar opened.
+                await Navigation.PopAsync();
             }
         }
     }

@@ -24,55 +24,59 @@ namespace ValraTra.Views
 
         private async void btobservaciones2(object sender, EventArgs e)
         {
-            string observaciones2 = "";
-
-            using (MySqlConnection conexion1 = new MySqlConnection(Funciones.connectionString))
+            try
             {
-                conexion1.Open();
+                string observaciones2 = "";
 
-                query = "Select observaciones2 from trabajos where id=@id";
-                MySqlCommand consulta = new MySqlCommand(query, conexion1);
-                consulta.Parameters.AddWithValue("@id", id.Text);
-                using (MySqlDataReader reader1 = consulta.ExecuteReader())
+                using (MySqlConnection conexion1 = new MySqlConnection(Funciones.connectionString))
                 {
-                    while (reader1.Read())
+                    conexion1.Open();
+
+                    query = "Select observaciones2 from trabajos where id=@id";
+                    MySqlCommand consulta = new MySqlCommand(query, conexion1);
+                    consulta.Parameters.AddWithValue("@id", id.Text);
+                    using (MySqlDataReader reader1 = consulta.ExecuteReader())
                     {
-                        // Only the last row read is kept; the trailing space is what the
-                        // placeholder comparison below depends on.
-                        observaciones2 = reader1.GetString(0) + " ";
+                        while (reader1.Read())
+                        {
+                            // Only the last row read is kept.
+                            observaciones2 = reader1.GetString(0);
+                        }
+                    }
+                }
+
+                // The placeholder text is cleared so the prompt opens empty instead of showing it.
+                if (observaciones2 == "SIN OBSERVACIONES INTERNAS")
+                {
+                    observaciones2 = "";
+                }
+
+                string result = await DisplayPromptAsync("Ingrese Observaciones Internas", "", "Aceptar", "Cancelar", initialValue: observaciones2);
+
+                // A null result (Cancelar) or an empty entry leaves the stored notes untouched, so
+                // internal notes cannot be cleared to empty from here.
+                if (!string.IsNullOrEmpty(result))
+                {
+                    using (MySqlConnection conexion2 = new MySqlConnection(Funciones.connectionString))
+                    {
+                        conexion2.Open();
+                        query = "UPDATE trabajos set observaciones2=@observaciones2 where id=@id";
+                        MySqlCommand cmd = new MySqlCommand(query, conexion2);
+                        cmd.Parameters.AddWithValue("@observaciones2", result);
+                        cmd.Parameters.AddWithValue("@id", id.Text);
+                        using (MySqlCommand cmd2 = new MySqlCommand(query, conexion2))
+                        {
+                            // The update runs through cmd, which holds the parameters; cmd2 is built
+                            // from the same query but never executed.
+                            cmd.ExecuteNonQuery();
+                        }
+                        obs2.Text = result;
                     }
                 }
             }
-
-            // Every read appends a trailing space, so the placeholder only matches with that
-            // space; this clears it so the prompt opens empty instead of showing the placeholder
-            // text.
-            if (observaciones2 == "SIN OBSERVACIONES INTERNAS ")
+            catch (Exception ex)
             {
-                observaciones2 = "";
-            }
-
-            string result = await DisplayPromptAsync("Ingrese Observaciones Internas", "", "Aceptar", "Cancelar", initialValue: observaciones2);
-
-            // A null result (Cancelar) or an empty entry leaves the stored notes untouched, so
-            // internal notes cannot be cleared to empty from here.
-            if (!string.IsNullOrEmpty(result))
-            {
-                using (MySqlConnection conexion2 = new MySqlConnection(Funciones.connectionString))
-                {
-                    conexion2.Open();
-                    query = "UPDATE trabajos set observaciones2=@observaciones2 where id=@id";
-                    MySqlCommand cmd = new MySqlCommand(query, conexion2);
-                    cmd.Parameters.AddWithValue("@observaciones2", result);
-                    cmd.Parameters.AddWithValue("@id", id.Text);
-                    using (MySqlCommand cmd2 = new MySqlCommand(query, conexion2))
-                    {
-                        // The update runs through cmd, which holds the parameters; cmd2 is built
-                        // from the same query but never executed.
-                        cmd.ExecuteNonQuery();
-                    }
-                    obs2.Text = result;
-                }
+                MostrarMensaje(ex.Message);
             }
         }
 
@@ -328,9 +332,8 @@ namespace ValraTra.Views
 
         private async void regresa(object sender, EventArgs e)
         {
-            // Pushes a new list page instead of popping, so the navigation stack grows with each
-            // round trip.
-            await Navigation.PushAsync(new ListadoHST());
+            // Pops back to the list page that opened this sheet.
+            await Navigation.PopAsync();
         }
 
         async void MostrarMensaje(string mensaje)
