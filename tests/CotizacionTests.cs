@@ -25,16 +25,17 @@ namespace ValraTra.Tests
         }
 
         [Fact]
-        public void Guardar_inserta_bloquea_y_lleva_a_lo_sumo_seis_fotos()
+        public void Guardar_inserta_bloquea_y_lleva_a_lo_sumo_seis_fotos_a_la_fila_guardada()
         {
-            var movil = Movil.EnMenu();
+            var movil = Movil.EnMenu("INSERT INTO cotizacion (id,nombre,fecha,ubicacion,detalle,whatsapp,ci) VALUES (1,'A',NOW(),'U','D','0990000000','x');DELETE FROM cotizacion;");
             movil.Ejecutar("tap btcotizacion");
             for (int i = 0; i < 7; i++) movil.Ejecutar("tap btnevidencia", "1", Movil.Foto());
             movil.Ejecutar(Formulario[1..]);
             Assert.Contains("[alerta] Cotizacion: Guardado Exitoso", movil.Ejecutar("tap btnguardar", "Cerrar", "Cerrar"));
             Assert.Equal("PEDRO|0991234567|0102030405", Movil.Valor("SELECT CONCAT(nombre,'|',whatsapp,'|',ci) FROM cotizacion"));
-            Assert.Equal(6L, Movil.Numero("SELECT (foto1 IS NOT NULL)+(foto2 IS NOT NULL)+(foto3 IS NOT NULL)+(foto4 IS NOT NULL)+(foto5 IS NOT NULL)+(foto6 IS NOT NULL) FROM cotizacion"));
+            Assert.Equal(6L, Movil.Numero("SELECT (foto1 IS NOT NULL)+(foto2 IS NOT NULL)+(foto3 IS NOT NULL)+(foto4 IS NOT NULL)+(foto5 IS NOT NULL)+(foto6 IS NOT NULL) FROM cotizacion WHERE id=2"));
             var salida = movil.Ejecutar("show");
+            Assert.Contains("  id: 2\n", salida);
             Assert.Contains("btnguardar: Guardar (desactivado)", salida);
             Assert.Contains("btnwhatsapp: WhatsApp\n", salida);
         }
@@ -60,6 +61,8 @@ namespace ValraTra.Tests
             var salida = movil.Ejecutar("tap btnguardar", "Cerrar", "tap btnwhatsapp");
             Assert.Contains("[abre] https://wa.me/593990000000?text=Solicitud%20de%20Cotizacion%0A%0A", salida);
             Assert.Contains("%2ATelefonoCliente%3A%200991234567", salida);
+            Funciones.connectionString = Movil.SinServidor;
+            Assert.Contains("[alerta] Cotizacion: Unable to connect", movil.Ejecutar("tap btnwhatsapp"));
         }
 
         [Fact]
@@ -83,7 +86,11 @@ namespace ValraTra.Tests
             Assert.Equal("Techo y paredes", Movil.Valor("SELECT detalle FROM cotizacion"));
             Assert.Contains("[abre] https://wa.me/593990000000?text=", movil.Ejecutar("tap btnwhatsapp"));
             Assert.Contains("pestaña 1: Foto 2 * imagen\n  pestaña 2: Foto 5 imagen\n", movil.Ejecutar("tap btnevidencia"));
-            movil.Ejecutar("back", "tap btnregresar");
+            movil.Ejecutar("back");
+            Funciones.connectionString = Movil.SinServidor;
+            Assert.Contains("[alerta] Cotizacion: Unable to connect", movil.Ejecutar("tap btneditar"));
+            Assert.Contains("[alerta] Cotizacion: Unable to connect", movil.Ejecutar("Cerrar", "tap btnwhatsapp"));
+            movil.Ejecutar("Cerrar", "tap btnregresar");
             Assert.IsType<ListadoCotizacion>(movil.Pagina);
         }
 

@@ -103,8 +103,8 @@ namespace ValraTra.Views
             var respuesta = await DisplayAlert("Confirmación", "¿Seguro desea regresar?", "Sí", "No");
             if (respuesta == true)
             {
-                // Pushes a new selection page rather than popping this one.
-                await Navigation.PushAsync(new Seleccionar());
+                // Pops this page, which Seleccionar opened.
+                await Navigation.PopAsync();
             }
         }
 
@@ -289,8 +289,8 @@ namespace ValraTra.Views
             try
             {
                 Validaciones();
-                // The flag is set only by Validaciones on success, so a failed check returns here
-                // without saving.
+                // Validaciones clears the flag first and sets it only on success, so a failed check
+                // returns here without saving.
                 if (estado == false)
                 {
                     return;
@@ -300,7 +300,7 @@ namespace ValraTra.Views
                 using (MySqlConnection con = new MySqlConnection(Funciones.connectionString))
                 {
                     con.Open();
-                    query = "INSERT INTO cotizacion(nombre,fecha,ubicacion,detalle,whatsapp,ci)values(@nombre,@fecha,@ubicacion,@detalle,@whatsapp,@ci)";
+                    query = "INSERT INTO cotizacion(nombre,fecha,ubicacion,detalle,whatsapp,ci)values(@nombre,@fecha,@ubicacion,@detalle,@whatsapp,@ci); SELECT LAST_INSERT_ID();";
                     MySqlCommand cmd = new MySqlCommand(query, con);
                     cmd.Parameters.AddWithValue("@nombre", nombre.Text.ToUpper());
                     // Stored as text in year-month-day hour:minute form, using the same
@@ -310,7 +310,7 @@ namespace ValraTra.Views
                     cmd.Parameters.AddWithValue("@detalle", detalle.Text);
                     cmd.Parameters.AddWithValue("@whatsapp", whatsapp.Text);
                     cmd.Parameters.AddWithValue("@ci", Funciones.ci);
-                    cmd.ExecuteNonQuery();
+                    tomarid(cmd.ExecuteScalar());
                 }
                 // After saving, the form is locked so the shown number and photos match the stored
                 // row, and WhatsApp becomes available.
@@ -325,6 +325,19 @@ namespace ValraTra.Views
             {
                 MostrarMensaje(ex.Message.ToString());
             }
+        }
+        /// <summary>
+        /// The inserted row's id replaces the predicted one and the photo folder follows it, so
+        /// the photo UPDATE and the shown number match the saved request.
+        /// </summary>
+        void tomarid(object idguardado)
+        {
+            string carpeta = "/storage/emulated/0/Android/data/com.companyname.valratra/files/Pictures/C";
+            if (Convert.ToString(idguardado) != id.Text && Directory.Exists(carpeta + id.Text))
+            {
+                Directory.Move(carpeta + id.Text, carpeta + idguardado);
+            }
+            id.Text = Convert.ToString(idguardado);
         }
         /// <summary>
         /// Stores up to six photos from the folder in columns foto1 to foto6 of the row with the
@@ -382,39 +395,47 @@ namespace ValraTra.Views
         private void btwhatsapp(object sender, EventArgs e)
         {
             string mensaje;
-            using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
+            try
             {
-                connection.Open();
-                // The destination number comes from the faempresa row with id 1.
-                query = "SELECT emprestelefono from faempresa where id='1'";
-                using (MySqlCommand cmd = new MySqlCommand(query, connection))
+                using (MySqlConnection connection = new MySqlConnection(Funciones.connectionString))
                 {
-                    using (MySqlDataReader reader = cmd.ExecuteReader())
+                    connection.Open();
+                    // The destination number comes from the faempresa row with id 1.
+                    query = "SELECT emprestelefono from faempresa where id='1'";
+                    using (MySqlCommand cmd = new MySqlCommand(query, connection))
                     {
-                        reader.Read();
-                        numeroTelefono = reader.GetString(0);
+                        using (MySqlDataReader reader = cmd.ExecuteReader())
+                        {
+                            reader.Read();
+                            numeroTelefono = reader.GetString(0);
+                        }
                     }
                 }
+                // Lines starting with an asterisk list each field; the date is the one shown when the
+                // page opened, not the save time.
+                mensaje = "Solicitud de Cotizacion\n\n" +
+                          "*Favor Gestionar la Siguiente Cotizacion: \n" +
+                          "*ID: " + id.Text + "\n" +
+                          "*Fecha: " + lbfecha.Text + "\n" +
+                          "*Nombre: " + nombre.Text + "\n" +
+                          "*Ubicación: " + ubica.Text + "\n" +
+                          "*Detalle: " + detalle.Text + "\n" +
+                          "*TelefonoCliente: " + whatsapp.Text + "\n";
+                // The text is escaped so that line breaks and accented characters survive in the chat
+                // link.
+                Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
             }
-            // Lines starting with an asterisk list each field; the date is the one shown when the
-            // page opened, not the save time.
-            mensaje = "Solicitud de Cotizacion\n\n" +
-                      "*Favor Gestionar la Siguiente Cotizacion: \n" +
-                      "*ID: " + id.Text + "\n" +
-                      "*Fecha: " + lbfecha.Text + "\n" +
-                      "*Nombre: " + nombre.Text + "\n" +
-                      "*Ubicación: " + ubica.Text + "\n" +
-                      "*Detalle: " + detalle.Text + "\n" +
-                      "*TelefonoCliente: " + whatsapp.Text + "\n";
-            // The text is escaped so that line breaks and accented characters survive in the chat
-            // link.
-            Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
+            catch (Exception ex)
+            {
+                MostrarMensaje(ex.Message.ToString());
+            }
         }
         /// <summary>
         /// Checks run in order and stop at the first missing field, showing one toast each time.
         /// </summary>
         bool Validaciones()
         {
+            estado = false;
             if (nombre.Text == "")
             {
                 MostrarMensajeTemporal("No Hay Cliente");
@@ -442,7 +463,8 @@ namespace ValraTra.Views
                 MostrarMensajeTemporal("No Hay Detalle");
                 return false;
             }
-            // Sets the flag that btguardar checks and returns true.
+            // Sets the flag that btguardar checks and returns true; every failed check above
+            // leaves it false.
             return estado = true;
         }
         private void OnTextChanged(object sender, TextChangedEventArgs e)

@@ -89,13 +89,15 @@ namespace ValraTra.Views
             }
         }
         /// <summary>
-        /// Saves the edited detail with no confirmation step and outside any try, so a database
-        /// error reaches the event handler unhandled.
+        /// Saves the edited detail with no confirmation step; a database error is shown in an
+        /// alert.
         /// </summary>
         private void bteditar(object sender, EventArgs e)
         {
 
            
+            try
+            {
                 using (var conexion = new MySqlConnection(Funciones.connectionString))
                 {
                     conexion.Open();
@@ -109,6 +111,11 @@ namespace ValraTra.Views
                     MostrarMensajeTemporal("Guardado OK");
 
                 }
+            }
+            catch (Exception ex)
+            {
+                MostrarMensaje(ex.Message.ToString());
+            }
             
 
             
@@ -119,36 +126,44 @@ namespace ValraTra.Views
         /// </summary>
         private void btwhatsapp(object sender, EventArgs e)
         {
-            using (var conexion = new MySqlConnection(Funciones.connectionString))
+            try
             {
-                conexion.Open();
-                query = "SELECT emprestelefono from faempresa where id='1'";
-                using (var connection = new MySqlCommand(query, conexion).ExecuteReader())
+                using (var conexion = new MySqlConnection(Funciones.connectionString))
                 {
-                    // The result of Read is not checked; with no row GetString throws.
-                    connection.Read();
-                    numeroTelefono = (connection.GetString(0));
+                    conexion.Open();
+                    query = "SELECT emprestelefono from faempresa where id='1'";
+                    using (var connection = new MySqlCommand(query, conexion).ExecuteReader())
+                    {
+                        // The result of Read is not checked; with no row GetString throws, and the
+                        // catch below shows the error.
+                        connection.Read();
+                        numeroTelefono = (connection.GetString(0));
+                    }
+
                 }
 
+                string mensaje = "Solicitud de Cotizacion\n"
+                               + "\n*Favor Gestionar la Siguiente Cotizacion: "
+                               + "\n*ID: " + id.Text
+                               + "\n*Fecha: " + lbfecha.Text
+                               + "\n*Nombre: " + nombre.Text
+                               + "\n*Ubicación: " + ubica.Text
+                               + "\n*Detalle: " + detalle.Text
+                               + "\n*TelefonoCliente: " + fono.Text
+                               + "\n";
+
+                Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
             }
-
-            string mensaje = "Solicitud de Cotizacion\n"
-                           + "\n*Favor Gestionar la Siguiente Cotizacion: "
-                           + "\n*ID: " + id.Text
-                           + "\n*Fecha: " + lbfecha.Text
-                           + "\n*Nombre: " + nombre.Text
-                           + "\n*Ubicación: " + ubica.Text
-                           + "\n*Detalle: " + detalle.Text
-                           + "\n*TelefonoCliente: " + fono.Text
-                           + "\n";
-
-            Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
+            catch (Exception ex)
+            {
+                MostrarMensaje(ex.Message.ToString());
+            }
 
         }
      
         private async void regresa(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new ListadoCotizacion());
+            await Navigation.PopAsync();
         }
 
         #endregion
