@@ -37,6 +37,9 @@ namespace ValraTra.Tests
             var salida = movil.Ejecutar("tap btnbuscar", "lu", "show");
             Assert.Contains("btnbuscar: Uri: https://app.example/valratrai/refrescar.png", salida);
             Assert.Contains("lista: lista de 1\n    1. LUIS |", salida);
+            salida = movil.Ejecutar("select lista 1", "tap btnregresar");
+            Assert.Contains("btnbuscar: Uri: https://app.example/valratrai/refrescar.png\n", salida);
+            Assert.Contains("lista: lista de 1\n    1. LUIS |", salida);
             Assert.Contains("lista: lista de 2", movil.Ejecutar("tap btnbuscar", "show"));
         }
 
@@ -47,7 +50,7 @@ namespace ValraTra.Tests
             movil.Ejecutar("tap btapuntes", "tap btnnuevo", "Rosa Vega");
             Assert.IsType<MostraAcliente>(movil.Pagina);
             Assert.Contains("nombre: ROSA VEGA", movil.Ejecutar("show"));
-            movil.Ejecutar("back");
+            Assert.Contains("    3. ROSA VEGA |", movil.Ejecutar("tap btnregresar"));
             Assert.Contains("[toast] Cliente ya existe", movil.Ejecutar("tap btnnuevo", "luis"));
             Assert.Equal(3L, Movil.Numero("SELECT COUNT(*) FROM apuntesclientes"));
         }

@@ -86,12 +86,12 @@ namespace ValraTra.Tests
             Assert.Equal("Techo y paredes", Movil.Valor("SELECT detalle FROM cotizacion"));
             Assert.Contains("[abre] https://wa.me/593990000000?text=", movil.Ejecutar("tap btnwhatsapp"));
             Assert.Contains("pestaña 1: Foto 2 * imagen\n  pestaña 2: Foto 5 imagen\n", movil.Ejecutar("tap btnevidencia"));
-            movil.Ejecutar("back");
+            Assert.Contains("| Techo y paredes |", movil.Ejecutar("back", "tap btnregresar"));
+            Assert.IsType<ListadoCotizacion>(movil.Pagina);
+            movil.Ejecutar("select lista 1");
             Funciones.connectionString = Movil.SinServidor;
             Assert.Contains("[alerta] Cotizacion: Unable to connect", movil.Ejecutar("tap btneditar"));
             Assert.Contains("[alerta] Cotizacion: Unable to connect", movil.Ejecutar("Cerrar", "tap btnwhatsapp"));
-            movil.Ejecutar("Cerrar", "tap btnregresar");
-            Assert.IsType<ListadoCotizacion>(movil.Pagina);
         }
 
         [Fact]

@@ -13,7 +13,15 @@ namespace ValraTra.Views
 		public ListadoaClientes ()
 		{
 			InitializeComponent ();
-            BindingContext = new VMListadoAclientes();
+		}
+		/// <summary>
+		/// Reads the rows on each return from a note, so a new or saved note shows; a search
+		/// shown stays a search, as its button's icon says.
+		/// </summary>
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+            BindingContext = BindingContext is VMBusquedaAclientes ? new VMBusquedaAclientes() : new VMListadoAclientes();
 		}
 		protected override bool OnBackButtonPressed()
 		{

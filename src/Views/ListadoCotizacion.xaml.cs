@@ -11,7 +11,14 @@ namespace ValraTra.Views
         public ListadoCotizacion()
         {
             InitializeComponent();
+        }
 
+        /// <summary>
+        /// Reads the 20 newest quotations on each return from one, so a saved detail shows.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
             BindingContext = new VMListadoCotizacion();
         }
 
