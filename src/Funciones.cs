@@ -75,7 +75,8 @@ namespace ValraTra
             }
             catch (Exception ex)
             {
-                ex.Message.ToString();
+                // There may be no page for an alert yet: the error shows as a toast.
+                Android.Widget.Toast.MakeText(Android.App.Application.Context, ex.Message.ToString(), Android.Widget.ToastLength.Long).Show();
             }
         }
 
