@@ -29,6 +29,8 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu("INSERT INTO cotizacion (id,nombre,fecha,ubicacion,detalle,whatsapp,ci) VALUES (1,'A',NOW(),'U','D','0990000000','x');DELETE FROM cotizacion;");
             movil.Ejecutar("tap btcotizacion");
+            // An earlier visit left a photo under the id that the save gets.
+            File.Copy(Movil.Foto(), Directory.CreateDirectory(Movil.Imagenes + "/C2").FullName + "/vieja.jpg");
             for (int i = 0; i < 7; i++) movil.Ejecutar("tap btnevidencia", "1", Movil.Foto());
             movil.Ejecutar(Formulario[1..]);
             Assert.Contains("[alerta] Cotizacion: Guardado Exitoso", movil.Ejecutar("tap btnguardar", "Cerrar", "Cerrar"));

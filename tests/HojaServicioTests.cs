@@ -82,6 +82,8 @@ namespace ValraTra.Tests
         {
             var movil = Movil.EnMenu("INSERT INTO trabajos (id,nombre,fecha,ubicacion,descripcion,materiales,observaciones,horae,horas,ci) VALUES (1,'A',NOW(),'U','D','','O','08:00','09:00','x');DELETE FROM trabajos;");
             movil.Ejecutar("tap bthoja");
+            // An earlier visit left a photo under the id that the save gets.
+            File.Copy(Movil.Foto(), Directory.CreateDirectory(Movil.Imagenes + "/E2").FullName + "/vieja.jpg");
             for (int i = 0; i < 6; i++) movil.Ejecutar("tap btnevidencia", "1", Movil.Foto());
             movil.Ejecutar(Formulario[1..]);
             movil.Ejecutar("tap btnfirma", "jose", "sign firma 1,1 5,5", "tap btnguardar", "Cerrar", "Cerrar");
