@@ -15,8 +15,8 @@ namespace ValraTra.Views
 			InitializeComponent ();
 		}
 		/// <summary>
-		/// Reads the rows on each return from a note, so a new or saved note shows; a search
-		/// shown stays a search, as its button's icon says.
+		/// Reads the rows each time the page shows, so a note made or saved meanwhile is listed; a
+		/// search shown stays a search, as its button's icon says.
 		/// </summary>
 		protected override void OnAppearing()
 		{

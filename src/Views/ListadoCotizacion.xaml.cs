@@ -14,7 +14,8 @@ namespace ValraTra.Views
         }
 
         /// <summary>
-        /// Reads the 20 newest quotations on each return from one, so a saved detail shows.
+        /// Reads the 20 newest quotations each time the page shows, so a detail saved meanwhile
+        /// is listed.
         /// </summary>
         protected override void OnAppearing()
         {
