@@ -145,7 +145,6 @@ namespace ValraTra.Views
                 {
                     return; // Usuario canceló
                 }
-                string folderPath = mediaFile.Path;
                 mediaFile.Dispose();
                 contarfotosevidencia();
             }
@@ -292,7 +291,7 @@ namespace ValraTra.Views
             string message = "Hoja Servicio Técnico: " + id.Text;
             // This wa.me link is added at the end of the shared message as a contact link. It uses
             // a fixed number, not the one entered by the user.
-            string encodedMessage = "https://wa.me/593990000000?text=" + Uri.EscapeDataString(message);
+            string urlWhatsapp = "https://wa.me/593990000000?text=" + Uri.EscapeDataString(message);
             // Only 10-digit numbers are accepted. The leading digit is dropped and 593 is
             // prefixed, so 0991234567 becomes 593991234567.
             if (phoneNumber.Length != 10)
@@ -305,8 +304,7 @@ namespace ValraTra.Views
             }
             else
             {
-                var a = phoneNumber.ToString();
-                a = "593" + phoneNumber.Substring(1);
+                string numeroTelefono = "593" + phoneNumber.Substring(1);
 
                 string mensaje = "Hoja Servicio Técnico" + "\n\n" +
                     "*ID: " + id.Text + "\n" +
@@ -317,8 +315,8 @@ namespace ValraTra.Views
                     "*Materiales: " + mate.Text + "\n" +
                     "*Observaciones: " + obs.Text + "\n\n" +
                     "**Contacto:" + "\n" +
-                    encodedMessage;
-                Xamarin.Forms.OpenWhatsApp.Chat.Open(a, Uri.EscapeDataString(mensaje));
+                    urlWhatsapp;
+                Xamarin.Forms.OpenWhatsApp.Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
             }
         }
         private async void btfirma(object sender, EventArgs e)
@@ -388,7 +386,7 @@ namespace ValraTra.Views
                 {
                     return; // Usuario canceló
                 }
-                string folderPath = mediaFile.Path;
+                string filePath = mediaFile.Path;
                 // The row is inserted before the photo UPDATE, because the UPDATE targets the
                 // saved id and affects nothing if that row does not exist yet.
                 // guardarsinfirmanifoto validates again; when validation or the insert fails it
@@ -400,7 +398,7 @@ namespace ValraTra.Views
                     return;
                 }
                 // Leer la imagen como un arreglo de bytes
-                byte[] foto = File.ReadAllBytes(folderPath);
+                byte[] foto = File.ReadAllBytes(filePath);
                 using (MySqlConnection conn = new MySqlConnection(Funciones.connectionString))
                 {
                     conn.Open();

@@ -64,12 +64,7 @@ namespace ValraTra.Views
                         MySqlCommand cmd = new MySqlCommand(query, conexion2);
                         cmd.Parameters.AddWithValue("@observaciones2", result);
                         cmd.Parameters.AddWithValue("@id", id.Text);
-                        using (MySqlCommand cmd2 = new MySqlCommand(query, conexion2))
-                        {
-                            // The update runs through cmd, which holds the parameters; cmd2 is built
-                            // from the same query but never executed.
-                            cmd.ExecuteNonQuery();
-                        }
+                        cmd.ExecuteNonQuery();
                         obs2.Text = result;
                     }
                 }
@@ -106,35 +101,34 @@ namespace ValraTra.Views
         {
             try
             {
-                string numeroz = await DisplayPromptAsync("Número de teléfono", "Ingrese el número de teléfono:", "OK", "Cancel", keyboard: Keyboard.Telephone, initialValue: "");
+                string telefono = await DisplayPromptAsync("Número de teléfono", "Ingrese el número de teléfono:", "OK", "Cancel", keyboard: Keyboard.Telephone, initialValue: "");
 
-                if (numeroz == null)
+                if (telefono == null)
                 {
 
                     return;
                 }
 
-                string ms = "Hoja Servicio Técnico: " + id.Text;
+                string contacto = "Hoja Servicio Técnico: " + id.Text;
 
 
-                string pepe = "https://wa.me/593900000000?text=" + Uri.EscapeDataString(ms);
+                string urlWhatsapp = "https://wa.me/593900000000?text=" + Uri.EscapeDataString(contacto);
 
                 // Any entry that is not exactly ten characters ends the handler silently, with no
                 // message to the user.
-                if (numeroz.Length != 10)
+                if (telefono.Length != 10)
                 {
                     return;
                 }
 
-                if (string.IsNullOrEmpty(numeroz.ToString()))
+                if (string.IsNullOrEmpty(telefono.ToString()))
                 {
                     return;
                 }
 
-                string textz = numeroz.ToString();
                 // Drops the first digit and prefixes 593, so a ten-digit number such as 0991234567
                 // becomes 593991234567 for the chat link.
-                textz = "593" + numeroz.Substring(1);
+                string numeroTelefono = "593" + telefono.Substring(1);
 
                 string mensaje = "Hoja Servicio Técnico\n\n" +
                 "*ID: " + id.Text + "\n" +
@@ -144,10 +138,10 @@ namespace ValraTra.Views
                 "*Descripción: " + descripcion.Text + "\n" +
                 "*Materiales: " + mate.Text + "\n" +
                 "*Observaciones: " + obs.Text +
-                "\n\n**Contacto:\n" + pepe;
+                "\n\n**Contacto:\n" + urlWhatsapp;
                 // The message is escaped here before being handed to Chat.Open, while the contact
                 // link inside it was already escaped once for its own query string.
-                Chat.Open(textz, Uri.EscapeDataString(mensaje));
+                Chat.Open(numeroTelefono, Uri.EscapeDataString(mensaje));
 
             }
             catch (Exception ex)
@@ -234,10 +228,10 @@ namespace ValraTra.Views
                             if (!reader.IsDBNull(8))
                             {
                                 string base64 = reader.GetString(8);
-                                byte[] Base64Stream = System.Convert.FromBase64String(base64);
+                                byte[] firmaBytes = System.Convert.FromBase64String(base64);
                                 // The bytes are captured and each call of the factory wraps them
                                 // in a new stream, so the image can be reloaded from the start.
-                                signatureimage.Source = ImageSource.FromStream(() => new MemoryStream(Base64Stream));
+                                signatureimage.Source = ImageSource.FromStream(() => new MemoryStream(firmaBytes));
                                 signatureimage.IsVisible = true;
                             }
 
@@ -268,8 +262,7 @@ namespace ValraTra.Views
 
                                     byte[] imageBytes = (byte[])reader.GetValue(11);
 
-                                    ImageSource Image = ImageSource.FromStream(() => new MemoryStream(imageBytes));
-                                    foto.Source = Image;
+                                    foto.Source = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                                     foto.IsVisible = true;
 
                                 }
