@@ -202,7 +202,6 @@ namespace ValraTra.Views
                     return;
                 }
                 // El usuario ha tomado la foto y se ha guardado en el directorio específico
-                string filePath = file.Path;
                 // Liberar los recursos del archivo capturado
                 file.Dispose();
                 contarfotosevidencia();

@@ -49,21 +49,21 @@ namespace ValraTra.Views
                       " from cotizacion where id = @id";
                     var consulta = new MySqlCommand(query, conexion);
                     consulta.Parameters.AddWithValue("@id", Funciones.idcotizacion);
-                    using (var comand = consulta.ExecuteReader())
+                    using (var reader = consulta.ExecuteReader())
                     {
-                        while (comand.Read())
+                        while (reader.Read())
                         {
-                            id.Text = comand.GetInt32(0).ToString();
-                            nombre.Text = comand.GetString(1);
-                            lbfecha.Text = comand.GetDateTime(2).ToString("dd-MM-yyyy HH:mm");
-                            ubica.Text = comand.GetString(3);
+                            id.Text = reader.GetInt32(0).ToString();
+                            nombre.Text = reader.GetString(1);
+                            lbfecha.Text = reader.GetDateTime(2).ToString("dd-MM-yyyy HH:mm");
+                            ubica.Text = reader.GetString(3);
                             // GetString throws on NULL, so a NULL ubicacion, detalle or whatsapp
                             // makes the whole load fail into the alert.
-                            detalle.Text = comand.GetString(4);
-                            fono.Text = comand.GetString(6);
+                            detalle.Text = reader.GetString(4);
+                            fono.Text = reader.GetString(6);
                             // The estado column is read as a boolean: true shows "Realizado" in
                             // blue, false "Pendiente" in red.
-                            if (comand.GetBoolean(5) == true)
+                            if (reader.GetBoolean(5))
                             {
                                 estado.Text = "Realizado";
                                 estado.TextColor = Xamarin.Forms.Color.DodgerBlue;
@@ -132,12 +132,12 @@ namespace ValraTra.Views
                 {
                     conexion.Open();
                     query = "SELECT emprestelefono from faempresa where id='1'";
-                    using (var connection = new MySqlCommand(query, conexion).ExecuteReader())
+                    using (var reader = new MySqlCommand(query, conexion).ExecuteReader())
                     {
                         // The result of Read is not checked; with no row GetString throws, and the
                         // catch below shows the error.
-                        connection.Read();
-                        numeroTelefono = (connection.GetString(0));
+                        reader.Read();
+                        numeroTelefono = reader.GetString(0);
                     }
 
                 }
@@ -204,32 +204,32 @@ namespace ValraTra.Views
                 var consulta = new MySqlCommand(query, conexion);
                 consulta.Parameters.AddWithValue("@id", Funciones.idcotizacion);
 
-                using (var command = consulta.ExecuteReader())
+                using (var reader = consulta.ExecuteReader())
 
-                    if (command.Read())
+                    if (reader.Read())
                 {
                     int contador = 0;
-                    if (!command.IsDBNull(0))
+                    if (!reader.IsDBNull(0))
                     {
                         contador++;
                     }
-                    if (!command.IsDBNull(1))
+                    if (!reader.IsDBNull(1))
                     {
                         contador++;
                     }
-                    if (!command.IsDBNull(2))
+                    if (!reader.IsDBNull(2))
                     {
                         contador++;
                     }
-                    if (!command.IsDBNull(3))
+                    if (!reader.IsDBNull(3))
                     {
                         contador++;
                     }
-                    if (!command.IsDBNull(4))
+                    if (!reader.IsDBNull(4))
                     {
                         contador++;
                     }
-                    if (!command.IsDBNull(5))
+                    if (!reader.IsDBNull(5))
                     {
                         contador++;
                     }
