@@ -113,13 +113,7 @@ namespace ValraTra.Views
                         // The id comes from the label filled by cargarinfo, so saving before a
                         // record has loaded targets whatever that label holds.
                         command.Parameters.AddWithValue("@id", id.Text);
-
-                        using (var command2 = new MySqlCommand(query, conexion))
-                        {
-                            // The update executes through the first command, which carries the
-                            // parameters.
-                            command.ExecuteNonQuery();
-                        }
+                        command.ExecuteNonQuery();
                     
 
                     }
@@ -173,7 +167,7 @@ namespace ValraTra.Views
             }
             catch (Exception ex)
             {
-                MostrarMensajeTemporal("" + ex.Message);
+                MostrarMensajeTemporal(ex.Message);
 
             }
         }
@@ -195,10 +189,9 @@ namespace ValraTra.Views
                     {
                         if (!string.IsNullOrEmpty(phone.ToString()))
                         {
-                            string numeroTelefono = (phone.ToString());
                             // A local 10-digit number such as 0991234567 drops its first digit and
                             // gets the 593 prefix, giving 593991234567.
-                            numeroTelefono = "593" + phone.Substring(1);
+                            string numeroTelefono = "593" + phone.Substring(1);
                             string mensaje = "ApunteCliente\n\n"
                                            + "*ID: " + id.Text
                                            + "\n*Nombre: " + nombre.Text
@@ -240,13 +233,13 @@ namespace ValraTra.Views
                             " from apuntesclientes where id = @id";
                     var consulta = new MySqlCommand(query, conexion);
                     consulta.Parameters.AddWithValue("@id", Funciones.idac);
-                    using (var comand = consulta.ExecuteReader())
+                    using (var reader = consulta.ExecuteReader())
                     {
-                        while (comand.Read())
+                        while (reader.Read())
                         {
-                            id.Text = comand.GetInt32(0).ToString();
-                            nombre.Text = comand.GetString(1);
-                            if (comand.IsDBNull(2))
+                            id.Text = reader.GetInt32(0).ToString();
+                            nombre.Text = reader.GetString(1);
+                            if (reader.IsDBNull(2))
                             {
                                 detalleac.Text = "";
                             }
@@ -254,12 +247,12 @@ namespace ValraTra.Views
                             {
                                 // Stored text may hold literal backslash-n sequences, which are
                                 // turned into real line breaks for display.
-                                detalleac.Text = comand.GetString(2).Replace("\\n", Environment.NewLine);
+                                detalleac.Text = reader.GetString(2).Replace("\\n", Environment.NewLine);
 
                             }
-                            fcreacion.Text = comand.GetDateTime(3).ToString("dd-MM-yyyy HH:mm");
+                            fcreacion.Text = reader.GetDateTime(3).ToString("dd-MM-yyyy HH:mm");
                             // A never-modified record may hold a NULL fechamodificacion, shown empty.
-                            fmodificacione.Text = comand.IsDBNull(4) ? "" : comand.GetDateTime(4).ToString("dd-MM-yyyy HH:mm");
+                            fmodificacione.Text = reader.IsDBNull(4) ? "" : reader.GetDateTime(4).ToString("dd-MM-yyyy HH:mm");
                             contarfotosevidencia_bd();
                             return;
                         }
@@ -305,7 +298,7 @@ namespace ValraTra.Views
                         catch (Exception ex)
                         {
 
-                            MostrarMensajeTemporal((ex.Message.ToString()));
+                            MostrarMensajeTemporal(ex.Message.ToString());
                         }
 
                     }
@@ -315,7 +308,7 @@ namespace ValraTra.Views
             }
             catch (Exception ex)
             {
-                MostrarMensaje((ex.Message.ToString()));
+                MostrarMensaje(ex.Message.ToString());
             }
         }       
         private async void regresa(object sender, EventArgs e)
