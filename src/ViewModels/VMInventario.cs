@@ -144,10 +144,10 @@ namespace ValraTra.ViewModels
                         query = "INSERT INTO medetalle (medid,medcodart,meddescripcion,medcantidad,medsubtotal,medvalor,medtipo,medobservacion) " +
                             "SELECT @mesaId,codart,descripcion,'1', CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END, " +
                             "CASE WHEN tipo = 'NO' THEN precio/1.12 ELSE precio END,tipo,'' FROM invarticulos WHERE codart = @codigo";
-                        MySqlCommand comm12 = new MySqlCommand(query, conexion);
-                        comm12.Parameters.AddWithValue("@codigo", parametros.codigoi);
-                        comm12.Parameters.AddWithValue("@mesaId", Funciones.numeroMesa);
-                        comm12.ExecuteNonQuery();
+                        MySqlCommand comm = new MySqlCommand(query, conexion);
+                        comm.Parameters.AddWithValue("@codigo", parametros.codigoi);
+                        comm.Parameters.AddWithValue("@mesaId", Funciones.numeroMesa);
+                        comm.ExecuteNonQuery();
                         MostrarMensajeTemporal("Item: " + parametros.descripcioni + " Agreado");
                     }
                     catch (Exception ex) { MostrarMensajeTemporal(ex.Message.ToString()); }

@@ -258,16 +258,16 @@ namespace ValraTra.Views
                 {
                     sqlConnection.Open();
                     query = "INSERT INTO faclientes(facicli,fanombre,fadireccion,facorreo,faciudad,fatipoid,fatelefono) VALUES (@id,@nombre,@direccion,@correo,@ciudad,@tipoid,@fono)";
-                    MySqlCommand sq = new MySqlCommand(query, sqlConnection);
-                    sq.Parameters.AddWithValue("@id", nuevoid);
-                    sq.Parameters.AddWithValue("@nombre", nuevonombre);
-                    sq.Parameters.AddWithValue("@direccion", nuevadireccion);
-                    sq.Parameters.AddWithValue("@correo", nuevocorreo);
+                    MySqlCommand comando = new MySqlCommand(query, sqlConnection);
+                    comando.Parameters.AddWithValue("@id", nuevoid);
+                    comando.Parameters.AddWithValue("@nombre", nuevonombre);
+                    comando.Parameters.AddWithValue("@direccion", nuevadireccion);
+                    comando.Parameters.AddWithValue("@correo", nuevocorreo);
                     // Every customer created here gets this fixed city.
-                    sq.Parameters.AddWithValue("@ciudad", "CUENCA");
-                    sq.Parameters.AddWithValue("@tipoid", tipoid);
-                    sq.Parameters.AddWithValue("@fono", nuevofono);
-                    sq.ExecuteNonQuery();
+                    comando.Parameters.AddWithValue("@ciudad", "CUENCA");
+                    comando.Parameters.AddWithValue("@tipoid", tipoid);
+                    comando.Parameters.AddWithValue("@fono", nuevofono);
+                    comando.ExecuteNonQuery();
                     MostrarMensajeTemporal("Guardado Exitoso");
                 }
                 // The new ID is stored before navigating, so the invoice screen can pick up this

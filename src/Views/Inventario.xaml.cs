@@ -98,8 +98,7 @@ namespace ValraTra.Views
         /// </summary>
         private void MostrarMensajeTemporal(string mensaje)
         {
-            var toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, mensaje, Android.Widget.ToastLength.Short);
-            toast.Show();
+            Android.Widget.Toast.MakeText(Android.App.Application.Context, mensaje, Android.Widget.ToastLength.Short).Show();
         }
     }
 }

@@ -20,9 +20,9 @@ public partial class InventarioP : TabbedPage
 
         // Forces en-US as the default culture so doubles format with '.', which matches the
         // '.'-only filter on the price and stock fields.
-        System.Globalization.CultureInfo customCulture2 = new System.Globalization.CultureInfo("en-US");
-        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = customCulture2;
-        System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = customCulture2;
+        System.Globalization.CultureInfo customCulture = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = customCulture;
+        System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = customCulture;
 
         cargarTodo();
 
@@ -226,9 +226,9 @@ public partial class InventarioP : TabbedPage
                 // A code that is enabled in the menu table is rejected before the inventory table is
                 // consulted, for both create and modify.
                 query = "SELECT codigo FROM menu WHERE codigo=@codigo and habilitado='SI'";
-                MySqlCommand da = new MySqlCommand(query, connection);
-                da.Parameters.AddWithValue("@codigo", codigo.Text);
-                using (MySqlDataReader reader = da.ExecuteReader())
+                MySqlCommand comando = new MySqlCommand(query, connection);
+                comando.Parameters.AddWithValue("@codigo", codigo.Text);
+                using (MySqlDataReader reader = comando.ExecuteReader())
                 {
                     if (reader.HasRows)
                     {
@@ -326,9 +326,9 @@ public partial class InventarioP : TabbedPage
             {
                 connection.Open();
                 query = "SELECT codart,descripcion,tipo,precio,existencia,inventario FROM invarticulos WHERE codart=@codigo";
-                MySqlCommand comah = new MySqlCommand(query, connection);
-                comah.Parameters.AddWithValue("@codigo", codigoGestion);
-                using (MySqlDataReader reader = comah.ExecuteReader())
+                MySqlCommand comando = new MySqlCommand(query, connection);
+                comando.Parameters.AddWithValue("@codigo", codigoGestion);
+                using (MySqlDataReader reader = comando.ExecuteReader())
                 {
                     if (reader.HasRows && reader.Read())
                     {
