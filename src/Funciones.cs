@@ -105,9 +105,9 @@ namespace ValraTra
             return pingable;
         }
 
-        private static System.Threading.Tasks.Task DisplayAlert(string v1, string v2, string v3)
+        private static System.Threading.Tasks.Task DisplayAlert(string title, string message, string cancel)
         {
-            return Xamarin.Forms.Application.Current.MainPage.DisplayAlert(v1, v2, v3);
+            return Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, cancel);
         }
 
         /// <summary>

@@ -42,7 +42,6 @@ namespace ValraTra.Views
                         {
                             while (reader.Read())
                             {
-                                int count = 0;
                                 for (int i = 0; i < 5; i++)
                                 {
                                     if (!reader.IsDBNull(i))  // Verificar que la imagen no sea DBNull
@@ -59,7 +58,6 @@ namespace ValraTra.Views
                                         // gaps: foto1 and foto3 give "Foto 1" and "Foto 3".
                                         var imagePage = new ContentPage { Title = "Foto " + (i + 1), Content = image };
                                         Children.Add(imagePage);
-                                        count++;
                                     }
                                 }
                                 // Only the first matching row is shown.
@@ -70,14 +68,14 @@ namespace ValraTra.Views
                 }
                 else
                 {
-                    string[] drr = Directory.GetFiles(Funciones.rutaevidencia, "*.jpg");
+                    string[] imagePaths = Directory.GetFiles(Funciones.rutaevidencia, "*.jpg");
                     // At most five files are shown, numbered from 1 in the order GetFiles returns
                     // them.
-                    for (int i = 0, j=0; i < drr.Length && j < 5; i++, j++)
+                    for (int i = 0, j=0; i < imagePaths.Length && j < 5; i++, j++)
                     {
                         // Declared inside the loop so each tap handler deletes its own file and
                         // removes its own tab.
-                        string imagePath = drr[i];
+                        string imagePath = imagePaths[i];
                         var image = new Image
                         {
                             Source = ImageSource.FromFile(imagePath),

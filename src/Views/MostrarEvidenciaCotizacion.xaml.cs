@@ -38,7 +38,6 @@ namespace ValraTra.Views
                             {
                                 while (reader.Read())
                                 {
-                                    int imageCount = 0;
                                     // Columns foto1 to foto6 map to ordinals 0 to 5. NULL columns
                                     // are skipped but titles keep the column number, so with only
                                     // foto2 and foto5 set the tabs are "Foto 2" and "Foto 5".
@@ -63,7 +62,6 @@ namespace ValraTra.Views
                                                 Content = image
                                             };
                                             this.Children.Add(imagePage);
-                                            imageCount++;
                                         }
                                     }
                                 }
