@@ -1,5 +1,6 @@
 using MySqlConnector;
 using System;
+using System.IO;
 using System.Net.NetworkInformation;
 namespace ValraTra
 {
@@ -117,6 +118,22 @@ namespace ValraTra
         {
             conexion = new MySqlConnection(connectionString);
             conexion.Close();
+        }
+        /// <summary>
+        /// After an insert, the photo folder of the predicted id (carpeta + idPrevisto) follows the
+        /// id that the insert gave, which is returned as text.
+        /// </summary>
+        public static string MoverCarpetaEvidencia(string carpeta, string idPrevisto, object idguardado)
+        {
+            string idGuardado = Convert.ToString(idguardado);
+            if (idGuardado != idPrevisto)
+            {
+                // A folder that an earlier visit left under the saved id holds none of this
+                // record's photos: it is deleted, as a page load does for the predicted id.
+                if (Directory.Exists(carpeta + idGuardado)) Directory.Delete(carpeta + idGuardado, true);
+                if (Directory.Exists(carpeta + idPrevisto)) Directory.Move(carpeta + idPrevisto, carpeta + idGuardado);
+            }
+            return idGuardado;
         }
         /// <summary>
         /// Returns an already opened connection; the caller owns it and must dispose it.

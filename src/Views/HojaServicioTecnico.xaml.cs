@@ -603,15 +603,7 @@ namespace ValraTra.Views
         /// </summary>
         private void tomarid(object idguardado)
         {
-            string carpeta = "/storage/emulated/0/Android/data/com.companyname.valratra/files/Pictures/E";
-            if (Convert.ToString(idguardado) != id.Text)
-            {
-                // A folder that an earlier visit left under the saved id holds none of this
-                // sheet's photos: it is deleted, as a page load does for the predicted id.
-                if (Directory.Exists(carpeta + idguardado)) Directory.Delete(carpeta + idguardado, true);
-                if (Directory.Exists(carpeta + id.Text)) Directory.Move(carpeta + id.Text, carpeta + idguardado);
-            }
-            id.Text = Convert.ToString(idguardado);
+            id.Text = Funciones.MoverCarpetaEvidencia("/storage/emulated/0/Android/data/com.companyname.valratra/files/Pictures/E", id.Text, idguardado);
         }
         #region Validaciones
         bool Validaciones()
