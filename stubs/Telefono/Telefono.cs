@@ -57,6 +57,7 @@ namespace Telefono
                 App = new App();
                 Application.Current = App;
                 App.SendStart();
+                Navegacion.IsPlatformEnabled = true;
                 Navegacion.Pushed += (s, e) => { mostrada?.SendDisappearing(); Aparecer(e.Page); };
                 Navegacion.Popped += (s, e) => { e.Page.SendDisappearing(); Aparecer(Pagina); };
                 Aparecer(Pagina);
